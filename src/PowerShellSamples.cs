@@ -279,7 +279,7 @@ namespace Normenex.JalveRix.CSDK
                 // The signed integer default is reinterpreted as uint. A negative stored value
                 // would therefore come back as a large positive number instead of raising an
                 // error.
-                return (uint)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcTimeOut]);
+                return (uint)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.TimeOut]);
             }
         }
 
@@ -290,7 +290,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolDefault(Settings.handles[(int)Submodule.omcNonGriddedTableDetection]);
+                return Settings.GetBoolDefault(Settings.handles[(int)Settings.Handles.NonGriddedTableDetection]);
             }
         }
 
@@ -301,7 +301,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolDefault(Settings.handles[(int)Submodule.omcForceSingleColumn]);
+                return Settings.GetBoolDefault(Settings.handles[(int)Settings.Handles.ForceSingleColumn]);
             }
         }
 
@@ -314,7 +314,7 @@ namespace Normenex.JalveRix.CSDK
             {
                 // Cast through uint first so the bit pattern, not a signed value, is what becomes
                 // the enum.
-                return (PAGEDESCRIPTION)((uint)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcPageDescription]));
+                return (PAGEDESCRIPTION)((uint)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.PageDescription]));
             }
         }
 
@@ -325,7 +325,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolDefault(Settings.handles[(int)Submodule.omcImageDownsample]);
+                return Settings.GetBoolDefault(Settings.handles[(int)Settings.Handles.ImageDownsample]);
             }
         }
 
@@ -336,7 +336,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolDefault(Settings.handles[(int)Submodule.imcPreserveOriginalImage]);
+                return Settings.GetBoolDefault(Settings.handles[(int)Settings.Handles.PreserveOriginalImage]);
             }
         }
 
@@ -347,7 +347,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolDefault(Settings.handles[(int)Submodule.imcFaxCorrection]);
+                return Settings.GetBoolDefault(Settings.handles[(int)Settings.Handles.FaxCorrection]);
             }
         }
 
@@ -364,9 +364,9 @@ namespace Normenex.JalveRix.CSDK
 
                 // Truncated to ushort. A default above 65535 would wrap; for example, 65537
                 // becomes 1.
-                info.BitsPerPixel = (ushort)(Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcThumbnailImageInfoBitsPerPixel]));
-                info.Size.cx = Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcThumbnailImageInfoSizeCx]);
-                info.Size.cy = Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcThumbnailImageInfoSizeCy]);
+                info.BitsPerPixel = (ushort)(Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.ThumbnailImageInfoBPP]));
+                info.Size.cx = Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.ThumbnailImageInfoX]);
+                info.Size.cy = Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.ThumbnailImageInfoY]);
                 return info;
             }
         }
@@ -380,7 +380,7 @@ namespace Normenex.JalveRix.CSDK
             {
                 // Reinterpreted as uint so an ARGB value with the high alpha bit set keeps its bit
                 // pattern rather than reading as negative.
-                return (uint)(Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcThumbnailColor]));
+                return (uint)(Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.ThumbnailColor]));
             }
         }
 
@@ -391,7 +391,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMG_CONVERSION)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcBinarizationMode]);
+                return (IMG_CONVERSION)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.BinarizationMode]);
             }
         }
 
@@ -402,7 +402,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetIntegerDefault(Settings.handles[(int)Submodule.imcBrightness]);
+                return Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.Brightness]);
             }
         }
 
@@ -413,7 +413,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetIntegerDefault(Settings.handles[(int)Submodule.imcThreshold]);
+                return Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.Threshold]);
             }
         }
 
@@ -424,7 +424,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMG_INVERT)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcInversionMode]);
+                return (IMG_INVERT)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.InversionMode]);
             }
         }
 
@@ -435,7 +435,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMG_DESKEW)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDeskewMode]);
+                return (IMG_DESKEW)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.DeskewMode]);
             }
         }
 
@@ -446,7 +446,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcSkewLowest]);
+                return Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.Slope]);
             }
         }
 
@@ -457,7 +457,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMG_ROTATE)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcRotationMode]);
+                return (IMG_ROTATE)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.RotationMode]);
             }
         }
 
@@ -468,7 +468,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMG_LINEORDER)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcUnRotateOrder]);
+                return (IMG_LINEORDER)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.LineOrder]);
             }
         }
 
@@ -479,7 +479,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMG_PADDING)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcPadding]);
+                return (IMG_PADDING)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.Padding]);
             }
         }
 
@@ -490,7 +490,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMG_RGBORDER)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcRGBOrder]);
+                return (IMG_RGBORDER)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.RGBOrder]);
             }
         }
 
@@ -501,7 +501,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMG_STRETCHMODE)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcStretchMode]);
+                return (IMG_STRETCHMODE)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.StretchMode]);
             }
         }
 
@@ -512,7 +512,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMG_RESENH)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcResolutionEnhancementMode]);
+                return (IMG_RESENH)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.ResolutionEnhancementMode]);
             }
         }
 
@@ -523,7 +523,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolDefault(Settings.handles[(int)Submodule.omcDespeckle]);
+                return Settings.GetBoolDefault(Settings.handles[(int)Settings.Handles.Despeckle]);
             }
         }
 
@@ -534,7 +534,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMG_CONVERSION)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcConversionMode]);
+                return (IMG_CONVERSION)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.ConversionMode]);
             }
         }
 
@@ -545,7 +545,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMG_DECOMP)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDecompositionMode]);
+                return (IMG_DECOMP)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.DecompositionMode]);
             }
         }
 
@@ -556,7 +556,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (RECOGNITIONMODULE)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDefaultRecognitionModule]);
+                return (RECOGNITIONMODULE)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.DefaultRecognitionModule]);
             }
         }
 
@@ -567,7 +567,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (CHR_FILTER)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDefaultFilter]);
+                return (CHR_FILTER)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.DefaultFilter]);
             }
         }
 
@@ -578,7 +578,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetStringDefault(Settings.handles[(int)Submodule.omcTrainingFileName]);
+                return Settings.GetStringDefault(Settings.handles[(int)Settings.Handles.TrainingFileName]);
             }
         }
 
@@ -592,9 +592,9 @@ namespace Normenex.JalveRix.CSDK
                 // Built from three separate per-channel settings, so the weights are read in three
                 // calls and are not fetched as one atomic snapshot.
                 return new RGBWeights(
-                    Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDropoutColorWeightsRed]),
-                    Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDropoutColorWeightsGreen]),
-                    Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDropoutColorWeightsBlue])
+                    Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.DropoutColorRed]),
+                    Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.DropoutColorGreen]),
+                    Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.DropoutColorBlue])
                     );
             }
         }
@@ -606,7 +606,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (RMTRADEOFF)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcTradeOff]);
+                return (RMTRADEOFF)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.RMTradeOff]);
             }
         }
 
@@ -617,7 +617,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (FILLINGMETHOD)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDefaultFillingMethod]);
+                return (FILLINGMETHOD)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.DefaultFillingMethod]);
             }
         }
 
@@ -628,7 +628,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolDefault(Settings.handles[(int)Submodule.omcPdfTagInfo]);
+                return Settings.GetBoolDefault(Settings.handles[(int)Settings.Handles.PDFTagInfo]);
             }
         }
 
@@ -639,7 +639,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (RETAINCOLOR)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcRetainColor]);
+                return (RETAINCOLOR)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.RetainColor]);
             }
         }
 
@@ -650,7 +650,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolDefault(Settings.handles[(int)Submodule.omcOMRFill]);
+                return Settings.GetBoolDefault(Settings.handles[(int)Settings.Handles.OMRFill]);
             }
         }
 
@@ -661,7 +661,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (OMR_FRAME)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcOMRFrame]);
+                return (OMR_FRAME)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.OMRFrame]);
             }
         }
 
@@ -672,7 +672,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (OMR_SENSE)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcOMRSense]);
+                return (OMR_SENSE)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.OMRSense]);
             }
         }
 
@@ -683,23 +683,23 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (HNR_STYLE)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcHNRStyle]);
+                return (HNR_STYLE)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.HNRStyle]);
             }
         }
 
         /// <summary>
-        /// Gets the Box Color/Width/Height for hand-drawn box detection
+        /// Gets the Box Height/Width/Space for hand-drawn box detection
         /// </summary>
         public HNR_BOXDATA HNRBoxData
         {
             get
             {
-                // Colour, width and height come from three independent settings, passed in that
+                // Height, width and space come from three independent settings, passed in that
                 // order to match the constructor's parameters.
                 return new HNR_BOXDATA(
-                    Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcHNRBoxColor]),
-                    Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcHNRBoxWidth]),
-                    Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcHNRBoxHeight])
+                    Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.HNRBoxHeight]),
+                    Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.HNRBoxWidth]),
+                    Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.HNRBoxSpace])
                     );
             }
         }
@@ -711,7 +711,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolDefault(Settings.handles[(int)Submodule.omcHNRSpaceInclusion]);
+                return Settings.GetBoolDefault(Settings.handles[(int)Settings.Handles.HNRSpaces]);
             }
         }
 
@@ -722,7 +722,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcJPGQuality]);
+                return Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.JPGQuality]);
             }
         }
 
@@ -733,7 +733,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetDoubleDefault(Settings.handles[(int)Submodule.omcJPGGrayQualityMult]);
+                return Settings.GetDoubleDefault(Settings.handles[(int)Settings.Handles.JPGGrayQualityMult]);
             }
         }
 
@@ -744,7 +744,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolDefault(Settings.handles[(int)Submodule.omcJP2KQualityMode]);
+                return Settings.GetBoolDefault(Settings.handles[(int)Settings.Handles.JP2KQualityModeIsSlopeThrBased]);
             }
         }
 
@@ -755,7 +755,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolDefault(Settings.handles[(int)Submodule.omcJP2KAlternativeCfg]);
+                return Settings.GetBoolDefault(Settings.handles[(int)Settings.Handles.JP2KAlternativeCfg]);
             }
         }
 
@@ -766,7 +766,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcJP2KColorSlopeThrMin]);
+                return Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.JP2KColorSlopeThrMin]);
             }
         }
 
@@ -777,7 +777,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcJP2KColorSlopeThrMax]);
+                return Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.JP2KColorSlopeThrMax]);
             }
         }
 
@@ -788,7 +788,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcJP2KGraySlopeThrMin]);
+                return Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.JP2KGraySlopeThrMin]);
             }
         }
 
@@ -799,7 +799,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcJP2KGraySlopeThrMax]);
+                return Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.JP2KGraySlopeThrMax]);
             }
         }
 
@@ -810,7 +810,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (JPG_CODING_FLAGS)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcJPGCFlags]);
+                return (JPG_CODING_FLAGS)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.JPGCodingFlags]);
             }
         }
 
@@ -821,7 +821,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcWMPQuality]);
+                return Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.WMPQuality]);
             }
         }
 
@@ -832,7 +832,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (PDF_REC_MODE)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcPDFRecognitionMode]);
+                return (PDF_REC_MODE)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.PDFRecognitonMode]);
             }
         }
 
@@ -843,7 +843,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (PDF_PROC_MODE)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcPDFProcessingMode]);
+                return (PDF_PROC_MODE)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.PDFProcessingMode]);
             }
         }
 
@@ -854,7 +854,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMF_PDFENCRYPTION)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcPDFEncryption]);
+                return (IMF_PDFENCRYPTION)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.ImfPDFEncryption]);
             }
         }
         /// <summary>
@@ -864,7 +864,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMF_IMAGEQUALITY)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDTxtPDFBWImageQuality]);
+                return (IMF_IMAGEQUALITY)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.DTxtPDFBWQuality]);
             }
         }
         /// <summary>
@@ -874,7 +874,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMF_IMAGEQUALITY)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDTxtPDFColorImageQuality]);
+                return (IMF_IMAGEQUALITY)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.DTxtPDFColorQuality]);
             }
         }
         /// <summary>
@@ -884,7 +884,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMF_MRCLEVEL)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDTxtMRCLevel]);
+                return (IMF_MRCLEVEL)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.DTxtMRCLevel]);
             }
         }
         /// <summary>
@@ -894,7 +894,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (IMF_PDFCOMPATIBILITY)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcPDFCompatibility]);
+                return (IMF_PDFCOMPATIBILITY)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.PDFCompatibility]);
             }
         }
 
@@ -907,7 +907,7 @@ namespace Normenex.JalveRix.CSDK
             {
                 // This option is looked up in handlesPlus with a SubmodulePlus index, not in
                 // handles. Mixing the two index enums would read an unrelated setting.
-                return (DocFormatter_Mode)Settings.GetIntegerDefault(Settings.handlesPlus[(int)SubmodulePlus.omcDTxtDocFormatterMode]);
+                return (DocFormatter_Mode)Settings.GetIntegerDefault(Settings.handlesPlus[(int)Settings.HandlesPlus.DocFormatterMode]);
             }
         }
 
@@ -918,7 +918,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolArrayDefault(Settings.handles[(int)Submodule.omcBarTypes]);
+                return Settings.GetBoolArrayDefault(Settings.handles[(int)Settings.Handles.BarTypes]);
             }
         }
 
@@ -929,7 +929,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetStringDefault(Settings.handles[(int)Submodule.omcUILanguage]);
+                return Settings.GetStringDefault(Settings.handles[(int)Settings.Handles.UILanguage]);
             }
         }
 
@@ -940,7 +940,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcOCRThreadCount]);
+                return Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.OCRThreadCount]);
             }
         }
 
@@ -952,7 +952,7 @@ namespace Normenex.JalveRix.CSDK
             get
             {
                 // handlesPlus table again, indexed by SubmodulePlus.
-                return (OUTPUTLEVEL)Settings.GetIntegerDefault(Settings.handlesPlus[(int)SubmodulePlus.omcDTxtOutputLevel]);
+                return (OUTPUTLEVEL)Settings.GetIntegerDefault(Settings.handlesPlus[(int)Settings.HandlesPlus.OutputLevel]);
             }
         }
         /// <summary>
@@ -963,7 +963,7 @@ namespace Normenex.JalveRix.CSDK
             get
             {
                 // handlesPlus table again, indexed by SubmodulePlus.
-                return (HPAGESaveFlags)Settings.GetIntegerDefault(Settings.handlesPlus[(int)SubmodulePlus.omcDTxtHPAGESaveFlags]);
+                return (HPAGESaveFlags)Settings.GetIntegerDefault(Settings.handlesPlus[(int)Settings.HandlesPlus.HPAGESaveFlags]);
             }
         }
 
@@ -974,7 +974,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolArrayDefault(Settings.handles[(int)Submodule.omcDTxtLanguage]);
+                return Settings.GetBoolArrayDefault(Settings.handles[(int)Settings.Handles.Languages]);
             }
         }
         /// <summary>
@@ -986,7 +986,7 @@ namespace Normenex.JalveRix.CSDK
             {
                 // Read as a Unicode string default, unlike the narrow-string reads used for
                 // TrainingFileName and UILanguage.
-                return Settings.GetUnicodeStringDefault(Settings.handles[(int)Submodule.omcDTxtLanguages]);
+                return Settings.GetUnicodeStringDefault(Settings.handles[(int)Settings.Handles.LanguagesPlus]);
             }
         }
         /// <summary>
@@ -996,7 +996,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetUnicodeStringDefault(Settings.handles[(int)Submodule.omcDTxtFilter]);
+                return Settings.GetUnicodeStringDefault(Settings.handles[(int)Settings.Handles.FilterPlus]);
             }
         }
         /// <summary>
@@ -1006,7 +1006,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (DTXTOUTPUTFORMATS)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDTxtFormat]);
+                return (DTXTOUTPUTFORMATS)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.DTXTFormat]);
             }
         }
         /// <summary>
@@ -1018,7 +1018,7 @@ namespace Normenex.JalveRix.CSDK
             {
                 // The integer default is narrowed to a UTF-16 char. Only the low 16 bits survive;
                 // for example, 0x10041 becomes 'A' (0x41).
-                return (char)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDTxtRejectedSymbol]);
+                return (char)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.RejectedSymbol]);
             }
         }
         /// <summary>
@@ -1029,7 +1029,7 @@ namespace Normenex.JalveRix.CSDK
             get
             {
                 // Same 16-bit narrowing as RejectedSymbol.
-                return (char)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDTxtMissingSymbol]);
+                return (char)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.MissingSymbol]);
             }
         }
         /// <summary>
@@ -1040,7 +1040,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return Settings.GetBoolDefault(Settings.handles[(int)Submodule.omcDTxtZoneSpell]);
+                return Settings.GetBoolDefault(Settings.handles[(int)Settings.Handles.Spell]);
             }
         }
 
@@ -1052,7 +1052,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                return (LANGUAGES)Settings.GetIntegerDefault(Settings.handles[(int)Submodule.omcDTxtZoneSpellLanguage]);
+                return (LANGUAGES)Settings.GetIntegerDefault(Settings.handles[(int)Settings.Handles.SpellLanguage]);
             }
         }
         /// <summary>
@@ -1063,7 +1063,7 @@ namespace Normenex.JalveRix.CSDK
             get
             {
                 // handlesPlus table again, indexed by SubmodulePlus.
-                return Settings.GetStringDefault(Settings.handlesPlus[(int)SubmodulePlus.omcDefaultOutputFormat]);
+                return Settings.GetStringDefault(Settings.handlesPlus[(int)Settings.HandlesPlus.TextFormat]);
             }
         }
     }

@@ -1,0 +1,98 @@
+// KernelAPI.h: the types that the C# wrapper (src/RecAPITypes.cs and the private structs of the
+// RecAPI partial files) passes across the native boundary, with the same field order and
+// packing. Enums are 32-bit ints; BOOL is a 4-byte int; strings marked UTF-16 are char16_t.
+#ifndef KERNELAPI_H
+#define KERNELAPI_H
+
+#include <cstdint>
+#include <cstddef>
+
+#define KAPI extern "C" __attribute__((visibility("default")))
+
+typedef int32_t RECERR;
+typedef int32_t BOOL;
+typedef void *HANDLE;
+
+// Return codes: an error is ERR_SEV_ERROR | ERR_FAC_ITF | module << 8 | number.
+#define ERR_SEV_ERROR 0x80000000u
+#define ERR_FAC_ITF 0x00040000u
+#define MAKE_ERR(mid, n) ((RECERR)(ERR_SEV_ERROR | ERR_FAC_ITF | ((mid) << 8) | (n)))
+enum { MID_API = 1, MID_STS, MID_IMG, MID_IMF, MID_CHR, MID_OCR, MID_DTXT, MID_SPL, MID_RSD, MID_FORM, MID_DC };
+#define REC_OK 0
+#define API_ERROR_ERR MAKE_ERR(MID_API, 1)
+#define API_PARAMETER_ERR MAKE_ERR(MID_API, 2)
+#define STSMN_PARAMETER_ERR MAKE_ERR(MID_STS, 1)
+#define IMG_BITSPERPIXEL_ERR MAKE_ERR(MID_IMG, 1)
+#define CHR_NOMORE_WARN ((RECERR)((MID_CHR << 8) | 1))
+#define SPL_NOMORE_WARN ((RECERR)((MID_SPL << 8) | 1))
+#define RSD_NOCARD MAKE_ERR(MID_RSD, 1)
+#define RSD_NOTREADY MAKE_ERR(MID_RSD, 2)
+
+struct RECT { int32_t left, top, right, bottom; };
+struct SIZE { int32_t cx, cy; };
+struct POINT { int32_t x, y; };
+
+struct RETCODEINFO { int32_t severity, facility, module, code; };
+struct KRECMODULEINFO { int32_t module, majorVersion, minorVersion; };
+struct STATISTIC { int32_t pages, zones, letters, rejectedLetters; };
+
+struct IMG_INFO {
+	SIZE Size;
+	SIZE DPI;
+	uint16_t BitsPerPixel;
+	BOOL IsPalette;
+	uint32_t BytesPerLine;
+	void *DummyS;
+};
+
+#pragma pack(push, 2)
+struct SEnumTypeElement { const char *id; int32_t val; };
+struct VDICTDESC { char desc[64]; };
+#pragma pack(pop)
+
+typedef int32_t (*CHECKWORD_CB)(const char16_t *word, int32_t userdata);
+typedef int32_t (*PROGMON_CB)(int32_t percent, void *pContext);
+typedef int32_t (*ONETOUCH_CB)(int32_t bMore, void *pContext, void *pImageFile);
+
+struct ZONE {
+	RECT rectBBox;
+	int32_t type, fm, rm, filter, chk_control;
+	CHECKWORD_CB chk_fn;
+	char chk_sect[16];
+	int32_t userdata;
+};
+
+struct LETTER {
+	RECT rect;
+	uint16_t code, err;
+	int32_t zone;
+	int32_t info;
+	uint32_t ndxChoices, cntChoices;
+};
+
+struct HNR_BOXDATA { int32_t box_height, box_width, box_space; };
+struct RLINE { POINT start, end; int32_t width, style; };
+struct CELL_INFO { RECT rect; int32_t lineWidth, lineStyle; uint32_t lineColor; };
+struct COMB_CELL_INFO { RECT rect; int32_t nCombs; };
+struct CUT_INFO { BOOL isBook; POINT cutTop, cutBottom; };
+struct RPPERRORS { RPPERRORS *next; RECERR rc; int32_t obj, page; };
+struct LANGUAGE_INFO { int32_t language; char16_t name[64], iso2[4], iso3[4]; };
+struct BAR_INFO { int32_t BarFlags, BarID; char BarName[32]; };
+struct CLASSIFY_INFO { void *hDCClass; uint32_t confidence; };
+
+#pragma pack(push, 2)
+struct IOSTREAM_CB {
+	void *(*open)(const char16_t *name, const char *mode);
+	int32_t (*read)(void *stream, void *buffer, int32_t size);
+	int32_t (*write)(void *stream, const void *buffer, int32_t size);
+	int64_t (*tell)(void *stream);
+	int32_t (*seek)(void *stream, int64_t offset, int32_t origin);
+	int32_t (*close)(void *stream);
+	int32_t (*access)(const char16_t *name, int32_t mode);
+	int32_t (*commit)(void *stream);
+	int32_t (*trim)(void *stream);
+	int32_t (*is_stream)(const char16_t *name);
+};
+#pragma pack(pop)
+
+#endif
