@@ -258,6 +258,7 @@ namespace Normenex.JalveRix.CSDK
 			if ((int)ret >= 0)
 			{
 				Settings.InitHandles();
+				Settings.InitHandlesPlus();
 			}
 			return ret;
 		}

@@ -19,6 +19,10 @@ namespace Normenex.JalveRix.CSDK
         API_ERROR_ERR = unchecked((int)0x80040101),
         API_PARAMETER_ERR = unchecked((int)0x80040102),
         STSMN_PARAMETER_ERR = unchecked((int)0x80040201),
+        STSMN_TYPE_ERR = unchecked((int)0x80040202),
+        STSMN_HANDLE_ERR = unchecked((int)0x80040203),
+        STSMN_INDEX_ERR = unchecked((int)0x80040204),
+        STSMN_FILE_ERR = unchecked((int)0x80040205),
         IMG_BITSPERPIXEL_ERR = unchecked((int)0x80040301),
         CHR_NOMORE_WARN = 0x0501,
         SPL_NOMORE_WARN = 0x0801,
@@ -331,7 +335,6 @@ namespace Normenex.JalveRix.CSDK
         public uint cntChoices;
     }
 
-    [Flags]
     public enum OMR_FRAME { OMR_FRAME_AUTO, OMR_FRAME_NO, OMR_FRAME_YES }
 
     public enum OMR_SENSE { OMR_SENSE_LOW, OMR_SENSE_NORMAL, OMR_SENSE_HIGH }

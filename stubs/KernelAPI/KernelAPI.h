@@ -22,6 +22,10 @@ enum { MID_API = 1, MID_STS, MID_IMG, MID_IMF, MID_CHR, MID_OCR, MID_DTXT, MID_S
 #define API_ERROR_ERR MAKE_ERR(MID_API, 1)
 #define API_PARAMETER_ERR MAKE_ERR(MID_API, 2)
 #define STSMN_PARAMETER_ERR MAKE_ERR(MID_STS, 1)
+#define STSMN_TYPE_ERR MAKE_ERR(MID_STS, 2)
+#define STSMN_HANDLE_ERR MAKE_ERR(MID_STS, 3)
+#define STSMN_INDEX_ERR MAKE_ERR(MID_STS, 4)
+#define STSMN_FILE_ERR MAKE_ERR(MID_STS, 5)
 #define IMG_BITSPERPIXEL_ERR MAKE_ERR(MID_IMG, 1)
 #define CHR_NOMORE_WARN ((RECERR)((MID_CHR << 8) | 1))
 #define SPL_NOMORE_WARN ((RECERR)((MID_SPL << 8) | 1))
@@ -95,4 +99,13 @@ struct IOSTREAM_CB {
 };
 #pragma pack(pop)
 
+// Shared by the stand-in's sources.
+enum STSTYPES { STS_INT, STS_BOOL, STS_DOUBLE, STS_STRING, STS_USTRING, STS_ENUM, STS_SET,
+	STS_ARRAY_INT, STS_ARRAY_BOOL, STS_ARRAY_DOUBLE, STS_ARRAY_ENUM };
+
+#include <string>
+// Records the failure of the call for this thread and returns code.
+RECERR fail(RECERR code, const char *call, const std::string &what);
+std::string utf8(const char16_t *s);
+std::u16string utf16(const std::string &s);
 #endif
