@@ -18,6 +18,7 @@ namespace Normenex.JalveRix.CSDK
         RECERR_None = 0,
         API_ERROR_ERR = unchecked((int)0x80040101),
         API_PARAMETER_ERR = unchecked((int)0x80040102),
+        API_NOUSERKEY_ERR = unchecked((int)0x80040103),
         STSMN_PARAMETER_ERR = unchecked((int)0x80040201),
         STSMN_TYPE_ERR = unchecked((int)0x80040202),
         STSMN_HANDLE_ERR = unchecked((int)0x80040203),

@@ -14,6 +14,7 @@ typedef int32_t BOOL;
 typedef void *HANDLE;
 
 // Return codes: an error is ERR_SEV_ERROR | ERR_FAC_ITF | module << 8 | number.
+// Each code also gets a line in the name table of diag.cpp (kRecGetErrorInfo's symbol).
 #define ERR_SEV_ERROR 0x80000000u
 #define ERR_FAC_ITF 0x00040000u
 #define MAKE_ERR(mid, n) ((RECERR)(ERR_SEV_ERROR | ERR_FAC_ITF | ((mid) << 8) | (n)))
@@ -21,6 +22,7 @@ enum { MID_API = 1, MID_STS, MID_IMG, MID_IMF, MID_CHR, MID_OCR, MID_DTXT, MID_S
 #define REC_OK 0
 #define API_ERROR_ERR MAKE_ERR(MID_API, 1)
 #define API_PARAMETER_ERR MAKE_ERR(MID_API, 2)
+#define API_NOUSERKEY_ERR MAKE_ERR(MID_API, 3)
 #define STSMN_PARAMETER_ERR MAKE_ERR(MID_STS, 1)
 #define STSMN_TYPE_ERR MAKE_ERR(MID_STS, 2)
 #define STSMN_HANDLE_ERR MAKE_ERR(MID_STS, 3)
@@ -104,8 +106,19 @@ enum STSTYPES { STS_INT, STS_BOOL, STS_DOUBLE, STS_STRING, STS_USTRING, STS_ENUM
 	STS_ARRAY_INT, STS_ARRAY_BOOL, STS_ARRAY_DOUBLE, STS_ARRAY_ENUM };
 
 #include <string>
-// Records the failure of the call for this thread and returns code.
-RECERR fail(RECERR code, const char *call, const std::string &what);
+// Records the failure of the call for this thread and returns code; ext is the extended code,
+// the system's error number (errno) where the system refused the work, else 0.
+RECERR fail(RECERR code, const char *call, const std::string &what, int ext = 0);
 std::string utf8(const char16_t *s);
 std::u16string utf16(const std::string &s);
+
+// Diagnostics (diag.cpp): the areas that do work on a settings collection count it, and long
+// operations report their progress.
+// Adds to the statistics of collection sid (kRecGetStatistics).
+void statCount(int sid, int pages, int zones, int letters, int rejected);
+// Calls the progress monitor registered for sid with the percent done; false when the monitor
+// asks to stop (then the operation stops). True when no monitor is registered.
+bool progress(int sid, int percent);
+// Drops the statistics and the progress monitor of sid; of every collection when sid < 0.
+void diagReset(int sid);
 #endif

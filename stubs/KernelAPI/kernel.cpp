@@ -9,16 +9,27 @@ void settingsQuit();
 
 struct LastError {
 	RECERR code = REC_OK;
+	int ext = 0;
 	std::string call, what;
 };
 static thread_local LastError lastError;
 
-RECERR fail(RECERR code, const char *call, const std::string &what)
+RECERR fail(RECERR code, const char *call, const std::string &what, int ext)
 {
 	lastError.code = code;
+	lastError.ext = ext;
 	lastError.call = call;
 	lastError.what = what;
 	return code;
+}
+
+// The failure record of this thread, for kRecGetLastErrorExW in diag.cpp.
+RECERR lastFailure(int &ext, std::string &call, std::string &what)
+{
+	ext = lastError.ext;
+	call = lastError.call;
+	what = lastError.what;
+	return lastError.code;
 }
 
 std::string utf8(const char16_t *s)
@@ -64,6 +75,7 @@ KAPI RECERR kRecFree(void *p) { free(p); return REC_OK; }
 
 KAPI RECERR kRecInit(const char *, const char *)
 {
+	diagReset(-1);
 	return REC_OK;
 }
 
@@ -72,5 +84,6 @@ KAPI RECERR kRecInit(const char *, const char *)
 KAPI RECERR kRecQuit()
 {
 	settingsQuit();
+	diagReset(-1);
 	return REC_OK;
 }

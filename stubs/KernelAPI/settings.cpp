@@ -2,6 +2,7 @@
 // node), each setting with a type, flags, a default, enum elements and an array size, and a
 // value per settings collection (SID). Collection 0 always exists; nodes are never freed, so a
 // handle stays valid for the life of the process. Saved files hold "name=value" lines.
+#include <cerrno>
 #include <cstdio>
 #include <cstdlib>
 #include <cstring>
@@ -219,6 +220,24 @@ int settingInt(int sid, const char *name)
 	return n->vals[sid].i[0];
 }
 
+// Reads a string value of a setting for the other areas of the stand-in ("" when it has none).
+std::string settingString(int sid, const char *name)
+{
+	LOCK;
+	build();
+	Node *n = find(root, name, false);
+	if (!n || sid < 0 || sid >= MAXSID)
+		return "";
+	return n->vals[sid].s;
+}
+
+// Whether sid names a settings collection in use.
+bool sidValid(int sid)
+{
+	LOCK;
+	return sid >= 0 && sid < MAXSID && used[sid];
+}
+
 KAPI int kRecCreateSettingsCollection(int sid)
 {
 	LOCK;
@@ -228,6 +247,7 @@ KAPI int kRecCreateSettingsCollection(int sid)
 	for (int s = 1; s < MAXSID; s++)
 		if (!used[s]) {
 			used[s] = true;
+			diagReset(s);
 			for (Node *n : nodes)
 				n->vals[s] = n->vals[sid];
 			return s;
@@ -243,6 +263,7 @@ KAPI RECERR kRecDeleteSettingsCollection(int sid)
 	if (sid == 0)
 		return fail(API_PARAMETER_ERR, "kRecDeleteSettingsCollection", "collection 0 cannot be deleted");
 	used[sid] = false;
+	diagReset(sid);
 	return REC_OK;
 }
 
@@ -868,12 +889,12 @@ KAPI RECERR kRecSettingSaveW(int sid, void *h, const char16_t *file, BOOL all, B
 	CHECK(sidOk(sid, "kRecSettingSaveW"));
 	FILE *f = fopen(utf8(file).c_str(), append ? "a" : "w");
 	if (!f)
-		return fail(STSMN_FILE_ERR, "kRecSettingSaveW", "cannot write '" + utf8(file) + "'");
+		return fail(STSMN_FILE_ERR, "kRecSettingSaveW", "cannot write '" + utf8(file) + "'", errno);
 	walk(n, true, [&](Node *m) {
 		if (m->isSetting && (all || !(m->vals[sid] == m->def)))
 			fprintf(f, "%s=%s\n", m->fullName.c_str(), escape(format(m, m->vals[sid])).c_str());
 	});
-	return fclose(f) == 0 ? REC_OK : fail(STSMN_FILE_ERR, "kRecSettingSaveW", "cannot write '" + utf8(file) + "'");
+	return fclose(f) == 0 ? REC_OK : fail(STSMN_FILE_ERR, "kRecSettingSaveW", "cannot write '" + utf8(file) + "'", errno);
 }
 
 // Lines of names the tree does not hold are skipped; a value that does not fit its setting
@@ -885,7 +906,7 @@ KAPI RECERR kRecSettingLoad(int sid, const char16_t *file)
 	CHECK(sidOk(sid, "kRecSettingLoad"));
 	FILE *f = fopen(utf8(file).c_str(), "r");
 	if (!f)
-		return fail(STSMN_FILE_ERR, "kRecSettingLoad", "cannot read '" + utf8(file) + "'");
+		return fail(STSMN_FILE_ERR, "kRecSettingLoad", "cannot read '" + utf8(file) + "'", errno);
 	RECERR rc = REC_OK;
 	char buf[8192];
 	while (rc == REC_OK && fgets(buf, sizeof buf, f)) {
