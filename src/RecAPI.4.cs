@@ -1436,7 +1436,7 @@ namespace Normenex.JalveRix.CSDK
             // The engine expects a fixed array of exactly 41 BAR_ENA entries; any other length
             // breaks the layout it writes into.
             pBarEna = new BAR_ENA[41];
-            return _kRecSetBarTypes(sid, pBarEna);
+            return _kRecGetAutoBarTypes(sid, pBarEna);
         }
 
         #endregion

@@ -824,6 +824,9 @@ namespace Normenex.JalveRix.CSDK
         [DllImport("KernelAPI.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall, EntryPoint="kRecGetBarTypes")]
         private static extern RECERR _kRecGetBarTypes(Int32 sid, [Out] BAR_ENA[] pBarEna);
 
+        [DllImport("KernelAPI.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall, EntryPoint="kRecGetAutoBarTypes")]
+        private static extern RECERR _kRecGetAutoBarTypes(Int32 sid, [Out] BAR_ENA[] pBarEna);
+
         /// <summary>
         /// pBarEnaOut and pBarEnaPrev may be null.
         /// </summary>

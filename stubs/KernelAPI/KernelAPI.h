@@ -108,4 +108,8 @@ enum STSTYPES { STS_INT, STS_BOOL, STS_DOUBLE, STS_STRING, STS_USTRING, STS_ENUM
 RECERR fail(RECERR code, const char *call, const std::string &what);
 std::string utf8(const char16_t *s);
 std::u16string utf16(const std::string &s);
+
+// Bar codes and hand-print (settings.cpp, used by barcodes.cpp): reads or writes the count ints
+// of a setting's value in collection sid; records the failure under call.
+RECERR settingInts(int sid, const char *name, int *v, int count, bool set, const char *call);
 #endif

@@ -219,6 +219,22 @@ int settingInt(int sid, const char *name)
 	return n->vals[sid].i[0];
 }
 
+// Reads (set false) or writes (set true) the count ints of a setting's value (ints, bools,
+// enums, sets and int arrays) in collection sid, for the other areas of the stand-in; a failure
+// is recorded under call.
+RECERR settingInts(int sid, const char *name, int *v, int count, bool set, const char *call)
+{
+	LOCK;
+	build();
+	CHECK(sidOk(sid, call));
+	Node *n = find(root, name, false);
+	if (!n || !n->isSetting || (int)n->vals[sid].i.size() != count)
+		return fail(STSMN_TYPE_ERR, call, std::string("no setting '") + name + "' of " + std::to_string(count) + " ints");
+	int *val = n->vals[sid].i.data();
+	memcpy(set ? val : v, set ? v : val, count * sizeof(int));
+	return REC_OK;
+}
+
 KAPI int kRecCreateSettingsCollection(int sid)
 {
 	LOCK;
