@@ -121,4 +121,8 @@ void statCount(int sid, int pages, int zones, int letters, int rejected);
 bool progress(int sid, int percent);
 // Drops the statistics and the progress monitor of sid; of every collection when sid < 0.
 void diagReset(int sid);
+
+// Bar codes and hand-print (settings.cpp, used by barcodes.cpp): reads or writes the count ints
+// of a setting's value in collection sid; records the failure under call.
+RECERR settingInts(int sid, const char *name, int *v, int count, bool set, const char *call);
 #endif
