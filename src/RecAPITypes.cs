@@ -25,7 +25,13 @@ namespace Normenex.JalveRix.CSDK
         STSMN_FILE_ERR = unchecked((int)0x80040205),
         IMG_BITSPERPIXEL_ERR = unchecked((int)0x80040301),
         CHR_NOMORE_WARN = 0x0501,
+        CHR_LANGUAGE_ERR = unchecked((int)0x80040502),
+        CHR_CODEPAGE_ERR = unchecked((int)0x80040503),
+        CHR_CONVERT_ERR = unchecked((int)0x80040504),
         SPL_NOMORE_WARN = 0x0801,
+        SPL_FILE_ERR = unchecked((int)0x80040802),
+        SPL_NOTFOUND_ERR = unchecked((int)0x80040803),
+        SPL_NODICT_ERR = unchecked((int)0x80040804),
         RSD_NOCARD = unchecked((int)0x80040901),
         RSD_NOTREADY = unchecked((int)0x80040902),
     }
@@ -499,6 +505,7 @@ namespace Normenex.JalveRix.CSDK
     {
         LANG_ENG, LANG_GER, LANG_FRE, LANG_DUT, LANG_NOR, LANG_SWE, LANG_FIN, LANG_DAN,
         LANG_ICE, LANG_POR, LANG_SPA, LANG_CAT, LANG_ITA, LANG_POL, LANG_CZE, LANG_HUN,
+        LANG_RUS, LANG_GRE, LANG_TUR,
     }
 
     public enum LANG_ENA { LANG_DISABLED, LANG_ENABLED }

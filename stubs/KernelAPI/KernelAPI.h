@@ -108,4 +108,21 @@ enum STSTYPES { STS_INT, STS_BOOL, STS_DOUBLE, STS_STRING, STS_USTRING, STS_ENUM
 RECERR fail(RECERR code, const char *call, const std::string &what);
 std::string utf8(const char16_t *s);
 std::u16string utf16(const std::string &s);
+
+// Languages, code pages and dictionaries (languages.cpp); the setting accessors are in settings.cpp.
+#include <vector>
+#define CHR_LANGUAGE_ERR MAKE_ERR(MID_CHR, 2)
+#define CHR_CODEPAGE_ERR MAKE_ERR(MID_CHR, 3)
+#define CHR_CONVERT_ERR MAKE_ERR(MID_CHR, 4)
+#define SPL_FILE_ERR MAKE_ERR(MID_SPL, 2)
+#define SPL_NOTFOUND_ERR MAKE_ERR(MID_SPL, 3)
+#define SPL_NODICT_ERR MAKE_ERR(MID_SPL, 4)
+// Values of a collection (sid); false when the collection or the name is unknown or the type differs.
+bool settingIntArray(int sid, const char *name, std::vector<int> &v);
+bool settingSetIntArray(int sid, const char *name, const std::vector<int> &v);
+bool settingString(int sid, const char *name, std::string &v);
+bool settingSetString(int sid, const char *name, const std::string &v);
+bool settingUString(int sid, const char *name, std::u16string &v);
+// The ISO 639-2 code of a LANGUAGES value (as Tesseract names its models), or nullptr.
+const char *languageIso3(int lang);
 #endif

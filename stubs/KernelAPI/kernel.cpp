@@ -6,6 +6,7 @@
 #include "KernelAPI.h"
 
 void settingsQuit();
+void languagesQuit();
 
 struct LastError {
 	RECERR code = REC_OK;
@@ -68,9 +69,11 @@ KAPI RECERR kRecInit(const char *, const char *)
 }
 
 // Ends the session: the settings collections other than 0 go, and every value returns to its
-// default. Handles stay valid, since the wrapper keeps them across sessions.
+// default; changed user dictionaries are written to their files. Handles stay valid, since the
+// wrapper keeps them across sessions.
 KAPI RECERR kRecQuit()
 {
+	languagesQuit();
 	settingsQuit();
 	return REC_OK;
 }

@@ -219,6 +219,62 @@ int settingInt(int sid, const char *name)
 	return n->vals[sid].i[0];
 }
 
+// Reads and writes an int array, a string or a Unicode string setting for the other areas of
+// the stand-in; false when the collection or the name is unknown or the type differs.
+static Node *settingNode(int sid, const char *name, int type)
+{
+	build();
+	Node *n = find(root, name, false);
+	bool ok = n && n->isSetting && (type == STS_SET ? isIntArray(n->type) : n->type == type);
+	return ok && sid >= 0 && sid < MAXSID && used[sid] ? n : nullptr;
+}
+
+bool settingIntArray(int sid, const char *name, std::vector<int> &v)
+{
+	LOCK;
+	Node *n = settingNode(sid, name, STS_SET);
+	if (n)
+		v = n->vals[sid].i;
+	return n;
+}
+
+bool settingSetIntArray(int sid, const char *name, const std::vector<int> &v)
+{
+	LOCK;
+	Node *n = settingNode(sid, name, STS_SET);
+	if (!n || (int)v.size() != n->size)
+		return false;
+	n->vals[sid].i = v;
+	return true;
+}
+
+bool settingString(int sid, const char *name, std::string &v)
+{
+	LOCK;
+	Node *n = settingNode(sid, name, STS_STRING);
+	if (n)
+		v = n->vals[sid].s;
+	return n;
+}
+
+bool settingSetString(int sid, const char *name, const std::string &v)
+{
+	LOCK;
+	Node *n = settingNode(sid, name, STS_STRING);
+	if (n)
+		n->vals[sid].s = v;
+	return n;
+}
+
+bool settingUString(int sid, const char *name, std::u16string &v)
+{
+	LOCK;
+	Node *n = settingNode(sid, name, STS_USTRING);
+	if (n)
+		v = n->vals[sid].u;
+	return n;
+}
+
 KAPI int kRecCreateSettingsCollection(int sid)
 {
 	LOCK;
