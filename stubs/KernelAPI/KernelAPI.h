@@ -125,4 +125,21 @@ void diagReset(int sid);
 // Bar codes and hand-print (settings.cpp, used by barcodes.cpp): reads or writes the count ints
 // of a setting's value in collection sid; records the failure under call.
 RECERR settingInts(int sid, const char *name, int *v, int count, bool set, const char *call);
+
+// Languages, code pages and dictionaries (languages.cpp); the setting accessors are in settings.cpp.
+#include <vector>
+#define CHR_LANGUAGE_ERR MAKE_ERR(MID_CHR, 2)
+#define CHR_CODEPAGE_ERR MAKE_ERR(MID_CHR, 3)
+#define CHR_CONVERT_ERR MAKE_ERR(MID_CHR, 4)
+#define SPL_FILE_ERR MAKE_ERR(MID_SPL, 2)
+#define SPL_NOTFOUND_ERR MAKE_ERR(MID_SPL, 3)
+#define SPL_NODICT_ERR MAKE_ERR(MID_SPL, 4)
+// Values of a collection (sid); false when the collection or the name is unknown or the type differs.
+bool settingIntArray(int sid, const char *name, std::vector<int> &v);
+bool settingSetIntArray(int sid, const char *name, const std::vector<int> &v);
+bool settingString(int sid, const char *name, std::string &v);
+bool settingSetString(int sid, const char *name, const std::string &v);
+bool settingUString(int sid, const char *name, std::u16string &v);
+// The ISO 639-2 code of a LANGUAGES value (as Tesseract names its models), or nullptr.
+const char *languageIso3(int lang);
 #endif
