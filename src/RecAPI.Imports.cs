@@ -430,6 +430,23 @@ namespace Normenex.JalveRix.CSDK
         [DllImport("KernelAPI.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall, EntryPoint="kRecStartWriteImgEx")]
         public static extern RECERR kRecStartWriteImgEx(Int32 sid, [In] IMG_INFO img, START_CONV flags, IntPtr pParam, out IntPtr handle);
 
+        /// <summary>
+        /// Loads page nPage (counted from 0) of an image file into a new page, which kRecFreeImg
+        /// frees.
+        /// </summary>
+        [DllImport("KernelAPI.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall, EntryPoint="kRecLoadImgF")]
+        public static extern RECERR kRecLoadImgF(Int32 sid, String pFilename, out IntPtr phPage, Int32 nPage);
+
+        /// <summary>
+        /// Opens an image file for kRecGetImgFilePageInfo (the file must exist) or, with bWrite,
+        /// for kRecSaveImgArea; kRecCloseImgFile closes it.
+        /// </summary>
+        [DllImport("KernelAPI.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall, EntryPoint="kRecOpenImgFile")]
+        public static extern RECERR kRecOpenImgFile(String pFilename, out IntPtr phIFile, [MarshalAs(UnmanagedType.Bool)] bool bWrite);
+
+        [DllImport("KernelAPI.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall, EntryPoint="kRecCloseImgFile")]
+        public static extern RECERR kRecCloseImgFile(IntPtr hIFile);
+
         [DllImport("KernelAPI.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall, EntryPoint="kRecRemoveRedEye")]
         public static extern RECERR kRecRemoveRedEye(IntPtr page, ref RECT pRect);
 #endregion Images

@@ -108,4 +108,67 @@ enum STSTYPES { STS_INT, STS_BOOL, STS_DOUBLE, STS_STRING, STS_USTRING, STS_ENUM
 RECERR fail(RECERR code, const char *call, const std::string &what);
 std::string utf8(const char16_t *s);
 std::u16string utf16(const std::string &s);
+
+// ---- Pages: page images (image.cpp), image files and the stream handler (imgfile.cpp) ----
+#include <vector>
+struct Pix;	// Leptonica's PIX
+
+#define IMG_HANDLE_ERR MAKE_ERR(MID_IMG, 2)	// unknown or freed page handle
+#define IMG_RECT_ERR MAKE_ERR(MID_IMG, 3)	// rectangle or position outside the image
+#define IMF_OPEN_ERR MAKE_ERR(MID_IMF, 1)	// image file missing or unreadable
+#define IMF_FORMAT_ERR MAKE_ERR(MID_IMF, 2)	// a format not read, not written, or holding one page only
+#define IMF_PAGE_ERR MAKE_ERR(MID_IMF, 3)	// page index past the file's pages
+#define IMF_HANDLE_ERR MAKE_ERR(MID_IMF, 4)	// unknown image-file handle, or one opened for reading
+#define IMF_WRITE_ERR MAKE_ERR(MID_IMF, 5)	// image file cannot be written
+
+enum IMAGEINDEX { II_CURRENT, II_ORIGINAL, II_BW, II_THUMBNAIL, II_COUNT };
+enum IMF_FORMAT { FF_BMP, FF_TIF, FF_TIF_G4, FF_PNG, FF_JPG, FF_GIF, FF_PNM, FF_PDF, FF_COUNT };
+
+// A page (hPage): its images per IMAGEINDEX, each a Leptonica image that carries its own
+// resolution (pixGetXRes/pixGetYRes). II_ORIGINAL is the image as loaded, II_CURRENT the working
+// image that operations change in place or replace; II_BW and II_THUMBNAIL are remade from
+// II_CURRENT by pagePix each time they are asked for. Other areas add their fields here.
+struct Page {
+	Pix *img[II_COUNT] = {};
+	int rot = 0;	// quarter turns clockwise from II_ORIGINAL to II_CURRENT, kept by whoever turns it
+	Page() = default;
+	Page(const Page &) = delete;
+	Page &operator=(const Page &) = delete;
+	~Page();	// destroys the images
+};
+
+// An image file opened with kRecOpenImgFile (hIFile): its name and its bytes as last read or
+// written; saves through a handle opened for writing go to the file at once.
+struct ImgFile {
+	std::u16string name;
+	bool write;
+	std::vector<uint8_t> data;
+};
+
+// Raw pixel rows: IMG_LINEORDER, IMG_PADDING and IMG_RGBORDER values.
+struct RawFormat { int lineOrder, padding, rgbOrder; };
+
+Page *pageNew(Pix *pix);	// a new registered page whose II_ORIGINAL is pix (taken) and II_CURRENT a copy
+RECERR pageCheck(void *hPage, const char *call, Page *&page);	// unknown or freed: IMG_HANDLE_ERR
+RECERR pagePix(int sid, Page *page, int ii, const char *call, Pix *&pix);	// borrowed; the page owns it
+// r (null: the whole image) checked against pix: empty is API_PARAMETER_ERR; strict, it must lie
+// inside, else it must meet the image, or IMG_RECT_ERR.
+RECERR pageRect(Pix *pix, const RECT *r, bool strict, const char *call, RECT &out);
+Pix *pixArea(Pix *pix, const RECT &r);	// a new image of r; parts outside pix are white
+Pix *pixStretch(Pix *pix, int w, int h, int stretchMode);	// IMG_STRETCHMODE; resolution scaled
+Pix *pixToBpp(Pix *pix, int bpp, int threshold);	// 1 (threshold), 8 grey, 24 or 32 (with alpha)
+RECERR imgSetting(int sid, const char *name, const char *call, int &value);	// unknown SID: API_PARAMETER_ERR
+RECERR rawFormat(int sid, const char *call, RawFormat &f);	// the SID's Kernel.Img.LineOrder/Padding/RGBOrder
+void imgInfo(Pix *pix, int padding, IMG_INFO *info);
+void *pixToRaw(Pix *pix, const RawFormat &f, IMG_INFO *info);	// malloc'ed rows, described in info
+// Whole image files as bytes, through the stream handler when it claims the name.
+RECERR imgFileRead(const std::u16string &name, const char *call, std::vector<uint8_t> &data);
+RECERR imgFileWrite(const std::u16string &name, const char *call, const std::vector<uint8_t> &data);
+int imgFilePages(const std::vector<uint8_t> &data);	// 0 when no format the stand-in reads
+// Page n of a file as an image (1, 4 or 8 with palette, 8 grey, 32 bits) and its IMF_FORMAT.
+RECERR imgFilePage(const std::vector<uint8_t> &data, int n, const char *call, Pix *&pix, int *format = nullptr);
+// pix encoded as a file of format; with append, a page added to those bytes.
+RECERR imgEncode(Pix *pix, int format, const std::vector<uint8_t> *append, const char *call, std::vector<uint8_t> &out);
+int imfToIff(int format);	// Leptonica's IFF_ value of an IMF_FORMAT, -1 for none
+int iffToImf(int iff);	// IMF_FORMAT of a Leptonica IFF_ value, -1 for none
 #endif
