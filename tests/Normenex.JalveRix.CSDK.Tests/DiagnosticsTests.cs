@@ -83,5 +83,17 @@ namespace Normenex.JalveRix.CSDK.Tests
             Assert.Equal("Error 5 of the settings manager (STSMN_FILE_ERR), system error 2 (No such file or directory): "
                 + desc + ".", text);
         }
+
+        [Fact]
+        public void StatisticsGrowWithWork()
+        {
+            using (Settings s = Settings.Base.Create())
+            using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(40, 30))
+            {
+                int before = s.Statistics.pages;
+                RecAPI.kRecFreeImg(TestImages.Load(bmp, s.SID));
+                Assert.Equal(before + 1, s.Statistics.pages);
+            }
+        }
     }
 }
