@@ -162,9 +162,20 @@ enum IMF_FORMAT { FF_BMP, FF_TIF, FF_TIF_G4, FF_PNG, FF_JPG, FF_GIF, FF_PNM, FF_
 // resolution (pixGetXRes/pixGetYRes). II_ORIGINAL is the image as loaded, II_CURRENT the working
 // image that operations change in place or replace; II_BW and II_THUMBNAIL are remade from
 // II_CURRENT by pagePix each time they are asked for. Other areas add their fields here.
+// A zone of a page: the caller's ZONE and its area as rectangles in reading order (its layout;
+// the node polygon is their outline). The zones area adds what else a zone carries.
+struct Zone {
+	ZONE zone = {};
+	std::vector<RECT> rects;
+};
+
 struct Page {
 	Pix *img[II_COUNT] = {};
 	int rot = 0;	// quarter turns clockwise from II_ORIGINAL to II_CURRENT, kept by whoever turns it
+	std::vector<Zone> zones;	// the user zones (kRecInsertZone …)
+	std::vector<Zone> ocrZones;	// the zones recognition worked on (kRecGetOCRZone…)
+	std::vector<LETTER> letters;	// the recognized letters (kRecGetLetters)
+	bool recognized = false;
 	Page() = default;
 	Page(const Page &) = delete;
 	Page &operator=(const Page &) = delete;
