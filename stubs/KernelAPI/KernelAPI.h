@@ -164,9 +164,19 @@ enum IMF_FORMAT { FF_BMP, FF_TIF, FF_TIF_G4, FF_PNG, FF_JPG, FF_GIF, FF_PNM, FF_
 // II_CURRENT by pagePix each time they are asked for. Other areas add their fields here.
 // A zone of a page: the caller's ZONE and its area as rectangles in reading order (its layout;
 // the node polygon is their outline). The zones area adds what else a zone carries.
+#include <memory>
+typedef std::vector<std::pair<std::u16string, std::u16string>> Attributes;	// key and value, in order
 struct Zone {
 	ZONE zone = {};
 	std::vector<RECT> rects;
+	std::u16string name, fieldName;	// from a form template, like the three below
+	Attributes attributes;
+	std::u16string anchorText, anchorRegExp;	// what an anchor zone reads: text or a pattern
+	std::shared_ptr<Pix> anchor;	// an anchor's content (zoneAnchor in zones.cpp); null: no anchor
+	int refAnchors[4] = {}, nRefAnchors = 0;	// the zones this one is placed by (0, 1, 2 or 4)
+	bool ownBars = false;	// bars and barBinary set for the zone (else the SID's bar types apply)
+	int bars[41] = {};	// BAR_ENA per bar type
+	BOOL barBinary = 0;
 };
 
 struct Page {
@@ -175,6 +185,7 @@ struct Page {
 	std::vector<Zone> zones;	// the user zones (kRecInsertZone …)
 	std::vector<Zone> ocrZones;	// the zones recognition worked on (kRecGetOCRZone…)
 	std::vector<LETTER> letters;	// the recognized letters (kRecGetLetters)
+	Attributes templateAttrs;	// the attributes of the form template found for the page
 	bool recognized = false;
 	Page() = default;
 	Page(const Page &) = delete;
@@ -216,4 +227,13 @@ RECERR imgFilePage(const std::vector<uint8_t> &data, int n, const char *call, Pi
 RECERR imgEncode(Pix *pix, int format, const std::vector<uint8_t> *append, const char *call, std::vector<uint8_t> &out);
 int imfToIff(int format);	// Leptonica's IFF_ value of an IMF_FORMAT, -1 for none
 int iffToImf(int iff);	// IMF_FORMAT of a Leptonica IFF_ value, -1 for none
+
+// ---- Zones (zones.cpp) ----
+#define ZONE_INDEX_ERR MAKE_ERR(MID_OCR, 0x41)	// no zone (or OCR zone) with that number on the page
+#define ZONE_ANCHOR_ERR MAKE_ERR(MID_OCR, 0x42)	// not an anchor zone, or its content is blank or gone
+#define ZONE_ATTRIBUTE_ERR MAKE_ERR(MID_OCR, 0x43)	// no attribute with that key
+#define ZONE_NOMORE_WARN ((RECERR)((MID_OCR << 8) | 0x44))	// no attribute after the key given
+// Makes z an anchor: it keeps the content of its bounding box in pix (coordinates of pix) as
+// black and white, the reference that kRecGetAnchorDrift looks for on the page.
+void zoneAnchor(Zone &z, Pix *pix);
 #endif
