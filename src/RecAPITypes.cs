@@ -42,6 +42,10 @@ namespace Normenex.JalveRix.CSDK
         SPL_NODICT_ERR = unchecked((int)0x80040804),
         RSD_NOCARD = unchecked((int)0x80040901),
         RSD_NOTREADY = unchecked((int)0x80040902),
+        RSD_VALUE_ERR = unchecked((int)0x80040903),
+        RSD_NAME_ERR = unchecked((int)0x80040904),
+        RSD_NOTINIT_ERR = unchecked((int)0x80040905),
+        RSD_NOTINSTALLED_ERR = unchecked((int)0x80040906),
     }
 
     /// <summary>
@@ -601,40 +605,56 @@ namespace Normenex.JalveRix.CSDK
 
 #region Scanner
 
+    /// <summary>
+    /// Where kRecScanInit finds its scanner set-up: the engine's own place, or the file that
+    /// pScanIni names.
+    /// </summary>
     public enum SCAN_INI { SCAN_INI_DEFAULT, SCAN_INI_FILE }
 
-    /// <summary>Paper sizes.</summary>
-    public enum RSDPP { PP_CUSTOM, PP_A4, PP_A5, PP_LETTER, PP_LEGAL }
+    /// <summary>
+    /// Standard paper sizes. kRecGetScanStandardPaperSize gives them in 1/1000 inch, the unit of
+    /// every scanner size and scan area; a size within RSDPP_TOLERANCE of the bed still fits.
+    /// </summary>
+    public enum RSDPP { PP_A3, PP_A4, PP_A5, PP_LETTER, PP_LEGAL }
 
-    /// <summary>Paper orientations.</summary>
-    public enum RSDPO { PO_PORTRAIT, PO_LANDSCAPE }
+    /// <summary>The orientations in which a paper size fits the bed (flags).</summary>
+    [Flags]
+    public enum RSDPO { PO_PORTRAIT = 1, PO_LANDSCAPE = 2 }
 
-    /// <summary>Paper sources.</summary>
-    public enum RSDPS { PS_FLATBED, PS_ADF, PS_AUTO }
+    /// <summary>Paper sources: a value, or as a capability the flags of those the scanner has.</summary>
+    [Flags]
+    public enum RSDPS { PS_FLATBED = 1, PS_ADF = 2 }
 
-    /// <summary>Start modes.</summary>
-    public enum RSDST { ST_MANUAL, ST_AUTO }
+    /// <summary>Start modes: the call starts the scan, or the scanner when paper is put in (flags as capability).</summary>
+    [Flags]
+    public enum RSDST { ST_MANUAL = 1, ST_AUTO = 2 }
 
-    /// <summary>Duplex modes.</summary>
-    public enum RSDDX { DX_SIMPLEX, DX_DUPLEX }
+    /// <summary>One or both sides of each sheet fed through the ADF (flags as capability).</summary>
+    [Flags]
+    public enum RSDDX { DX_SIMPLEX = 1, DX_DUPLEX = 2 }
 
-    /// <summary>Resolution capabilities.</summary>
-    public enum RSDRS { RS_LIST, RS_RANGE }
+    /// <summary>The resolutions (dpi) a scanner offers, as flags.</summary>
+    [Flags]
+    public enum RSDRS { RS_75 = 1, RS_100 = 2, RS_150 = 4, RS_200 = 8, RS_300 = 16, RS_400 = 32, RS_600 = 64, RS_1200 = 128 }
 
-    /// <summary>Orientations.</summary>
-    public enum RSDOR { OR_PORTRAIT, OR_LANDSCAPE }
+    /// <summary>Orientations: landscape turns the scanned page a quarter turn clockwise (flags as capability).</summary>
+    [Flags]
+    public enum RSDOR { OR_PORTRAIT = 1, OR_LANDSCAPE = 2 }
 
-    /// <summary>Image intensities (bits per sample).</summary>
-    public enum RSDII { II_BW, II_GRAY, II_COLOR }
+    /// <summary>Image intensities: 1-bit black and white, 8-bit grey, 24-bit colour (flags as capability).</summary>
+    [Flags]
+    public enum RSDII { II_BW = 1, II_GRAY = 2, II_COLOR = 4 }
 
-    /// <summary>Dropout (lamp) colours.</summary>
-    public enum RSDLC { LC_NONE, LC_RED, LC_GREEN, LC_BLUE }
+    /// <summary>Dropout colours: the colour that vanishes from black-and-white and grey scans (flags as capability).</summary>
+    [Flags]
+    public enum RSDLC { LC_NONE = 0, LC_RED = 1, LC_GREEN = 2, LC_BLUE = 4 }
 
-    /// <summary>Brightness and contrast adjustment capabilities.</summary>
-    public enum RSDAD { AD_NONE, AD_BRIGHTNESS, AD_CONTRAST, AD_BOTH }
+    /// <summary>Brightness and contrast adjustment capabilities (flags).</summary>
+    [Flags]
+    public enum RSDAD { AD_NONE = 0, AD_BRIGHTNESS = 1, AD_CONTRAST = 2 }
 
     /// <summary>Automatic document feeder states.</summary>
-    public enum RSDAS { AS_NONE, AS_READY, AS_EMPTY }
+    public enum RSDAS { AS_EMPTY, AS_READY }
 
 #endregion
 

@@ -216,4 +216,13 @@ RECERR imgFilePage(const std::vector<uint8_t> &data, int n, const char *call, Pi
 RECERR imgEncode(Pix *pix, int format, const std::vector<uint8_t> *append, const char *call, std::vector<uint8_t> &out);
 int imfToIff(int format);	// Leptonica's IFF_ value of an IMF_FORMAT, -1 for none
 int iffToImf(int iff);	// IMF_FORMAT of a Leptonica IFF_ value, -1 for none
+
+// ---- Scanner (scanner.cpp) ----
+#define RSD_VALUE_ERR MAKE_ERR(MID_RSD, 3)	// a value outside the scanner's capabilities
+#define RSD_NAME_ERR MAKE_ERR(MID_RSD, 4)	// no scanner of that name
+#define RSD_NOTINIT_ERR MAKE_ERR(MID_RSD, 5)	// scanner support not initialized (kRecScanInit)
+#define RSD_NOTINSTALLED_ERR MAKE_ERR(MID_RSD, 6)	// a scanner not set up through the wizard
+// The scanner values of collection sid back to their defaults; sid < 0: of every collection, and
+// scanner support and the wizard's set-up end too (kRecQuit).
+void scannerReset(int sid);
 #endif

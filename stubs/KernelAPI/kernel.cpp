@@ -87,6 +87,7 @@ KAPI RECERR kRecQuit()
 {
 	languagesQuit();
 	settingsQuit();
+	scannerReset(-1);
 	diagReset(-1);
 	return REC_OK;
 }

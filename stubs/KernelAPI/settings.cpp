@@ -320,6 +320,7 @@ KAPI int kRecCreateSettingsCollection(int sid)
 		if (!used[s]) {
 			used[s] = true;
 			diagReset(s);
+			scannerReset(s);
 			for (Node *n : nodes)
 				n->vals[s] = n->vals[sid];
 			return s;
