@@ -236,4 +236,13 @@ int iffToImf(int iff);	// IMF_FORMAT of a Leptonica IFF_ value, -1 for none
 // Makes z an anchor: it keeps the content of its bounding box in pix (coordinates of pix) as
 // black and white, the reference that kRecGetAnchorDrift looks for on the page.
 void zoneAnchor(Zone &z, Pix *pix);
+
+// ---- Scanner (scanner.cpp) ----
+#define RSD_VALUE_ERR MAKE_ERR(MID_RSD, 3)	// a value outside the scanner's capabilities
+#define RSD_NAME_ERR MAKE_ERR(MID_RSD, 4)	// no scanner of that name
+#define RSD_NOTINIT_ERR MAKE_ERR(MID_RSD, 5)	// scanner support not initialized (kRecScanInit)
+#define RSD_NOTINSTALLED_ERR MAKE_ERR(MID_RSD, 6)	// a scanner not set up through the wizard
+// The scanner values of collection sid back to their defaults; sid < 0: of every collection, and
+// scanner support and the wizard's set-up end too (kRecQuit).
+void scannerReset(int sid);
 #endif
