@@ -175,6 +175,8 @@ struct Page {
 	std::vector<Zone> zones;	// the user zones (kRecInsertZone …)
 	std::vector<Zone> ocrZones;	// the zones recognition worked on (kRecGetOCRZone…)
 	std::vector<LETTER> letters;	// the recognized letters (kRecGetLetters)
+	std::vector<RLINE> lines;	// the lines the last kRecLineRemoval found, in II_CURRENT (kRecGetLineInfo)
+	std::vector<CELL_INFO> frames;	// the frames those lines make (kRecGetFrameInfo)
 	bool recognized = false;
 	Page() = default;
 	Page(const Page &) = delete;
@@ -216,4 +218,9 @@ RECERR imgFilePage(const std::vector<uint8_t> &data, int n, const char *call, Pi
 RECERR imgEncode(Pix *pix, int format, const std::vector<uint8_t> *append, const char *call, std::vector<uint8_t> &out);
 int imfToIff(int format);	// Leptonica's IFF_ value of an IMF_FORMAT, -1 for none
 int iffToImf(int iff);	// IMF_FORMAT of a Leptonica IFF_ value, -1 for none
+
+// ---- Image editing and clean-up (imgedit.cpp) ----
+// src converted to the depth and palette of dst (image.cpp): palette data of dst's own palette
+// keep their indices, other colours take the nearest entry; threshold splits black from white.
+Pix *fitTo(Pix *src, Pix *dst, int threshold);
 #endif

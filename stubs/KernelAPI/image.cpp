@@ -387,7 +387,7 @@ KAPI RECERR kRecGetImgAreaEx(int sid, void *hPage, int ii, const RECT *r, const 
 
 // Converts src to the depth (and palette) of dst; palette data of dst's own palette keep their
 // indices, other colours take the nearest palette entry.
-static Pix *fitTo(Pix *src, Pix *dst, int threshold)
+Pix *fitTo(Pix *src, Pix *dst, int threshold)
 {
 	int d = pixGetDepth(dst);
 	PIXCMAP *cmap = pixGetColormap(dst);
