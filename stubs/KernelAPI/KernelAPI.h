@@ -186,6 +186,8 @@ struct Page {
 	std::vector<Zone> ocrZones;	// the zones recognition worked on (kRecGetOCRZone…)
 	std::vector<LETTER> letters;	// the recognized letters (kRecGetLetters)
 	Attributes templateAttrs;	// the attributes of the form template found for the page
+	std::vector<RLINE> lines;	// the lines the last kRecLineRemoval found, in II_CURRENT (kRecGetLineInfo)
+	std::vector<CELL_INFO> frames;	// the frames those lines make (kRecGetFrameInfo)
 	bool recognized = false;
 	Page() = default;
 	Page(const Page &) = delete;
@@ -245,4 +247,9 @@ void zoneAnchor(Zone &z, Pix *pix);
 // The scanner values of collection sid back to their defaults; sid < 0: of every collection, and
 // scanner support and the wizard's set-up end too (kRecQuit).
 void scannerReset(int sid);
+
+// ---- Image editing and clean-up (imgedit.cpp) ----
+// src converted to the depth and palette of dst (image.cpp): palette data of dst's own palette
+// keep their indices, other colours take the nearest entry; threshold splits black from white.
+Pix *fitTo(Pix *src, Pix *dst, int threshold);
 #endif
