@@ -36,6 +36,9 @@ namespace Normenex.JalveRix.CSDK
         CHR_LANGUAGE_ERR = unchecked((int)0x80040502),
         CHR_CODEPAGE_ERR = unchecked((int)0x80040503),
         CHR_CONVERT_ERR = unchecked((int)0x80040504),
+        OCR_NOTRECOGNIZED_ERR = unchecked((int)0x80040601),
+        OCR_STOPPED_ERR = unchecked((int)0x80040602),
+        OCR_MODULE_ERR = unchecked((int)0x80040603),
         SPL_NOMORE_WARN = 0x0801,
         SPL_FILE_ERR = unchecked((int)0x80040802),
         SPL_NOTFOUND_ERR = unchecked((int)0x80040803),
@@ -328,14 +331,15 @@ namespace Normenex.JalveRix.CSDK
         public _ZONE(ZONE z)
         {
             rectBBox = z.rectBBox; type = z.type; fm = z.fm; rm = z.rm; filter = z.filter;
-            chk_control = z.chk_control; chk_fn = z.chk_fn == null ? null : new CHECKWORD_CB.CallBackDelegate(z.chk_fn.CheckWordCallBack);
+            chk_control = z.chk_control; chk_fn = z.chk_fn == null ? null : new CHECKWORD_CB.CallBackDelegate(z.chk_fn.CallBack);
             chk_sect = z.chk_sect; userdata = z.userdata;
         }
     }
 
     /// <summary>
     /// One recognized character: its rectangle, code, confidence (0 best), zone and info bits,
-    /// and where its alternatives start in the choice string (see RecAPI.GETALLALTERNATIVES).
+    /// where its alternatives start in the choice string (see RecAPI.GETALLALTERNATIVES), and
+    /// whether a word or a line ends with it.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     public class LETTER
@@ -347,7 +351,14 @@ namespace Normenex.JalveRix.CSDK
         public LETTERINFO info;
         public uint ndxChoices;
         public uint cntChoices;
+        public LETTERMAKEUP makeup;
     }
+
+    /// <summary>
+    /// Marks of a letter: the last letter of a word, and of a line (which ends its word too).
+    /// </summary>
+    [Flags]
+    public enum LETTERMAKEUP { LM_WORDEND = 1, LM_LINEEND = 2 }
 
     public enum OMR_FRAME { OMR_FRAME_AUTO, OMR_FRAME_NO, OMR_FRAME_YES }
 
@@ -654,16 +665,28 @@ namespace Normenex.JalveRix.CSDK
     }
 
     /// <summary>
-    /// Check-word callback of a zone: the engine asks whether a recognized word (UTF-16) is
-    /// acceptable; a non-zero answer accepts it.
+    /// Check-word callback of a zone: the engine asks whether a recognized word is acceptable; a
+    /// non-zero answer accepts it, and a word changed in place is what the zone's text holds.
+    /// The engine passes the word in a zero-terminated UTF-16 buffer of size characters, into
+    /// which CallBack writes the changed word (cut to fit).
     /// </summary>
     public abstract class CHECKWORD_CB
     {
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-        public delegate int CallBackDelegate([MarshalAs(UnmanagedType.LPWStr)] string word, int userdata);
+        public delegate int CallBackDelegate(IntPtr word, int size, int userdata);
 
         [SecuritySafeCritical]
-        public abstract int CheckWordCallBack(string word, int userdata);
+        public abstract int CheckWordCallBack(ref string word, int userdata);
+
+        [SecuritySafeCritical]
+        internal int CallBack(IntPtr word, int size, int userdata)
+        {
+            string w = Marshal.PtrToStringUni(word);
+            int ok = CheckWordCallBack(ref w, userdata);
+            char[] changed = ((w ?? "") + "\0").ToCharArray();
+            Marshal.Copy(changed, 0, word, Math.Min(changed.Length, size - 1));
+            return ok;
+        }
     }
 
     /// <summary>

@@ -56,7 +56,9 @@ struct SEnumTypeElement { const char *id; int32_t val; };
 struct VDICTDESC { char desc[64]; };
 #pragma pack(pop)
 
-typedef int32_t (*CHECKWORD_CB)(const char16_t *word, int32_t userdata);
+// The check-word callback gets a word in a buffer of size UTF-16 units (zero-terminated), may
+// write a changed word into it, and answers non-zero to accept the word.
+typedef int32_t (*CHECKWORD_CB)(char16_t *word, int32_t size, int32_t userdata);
 typedef int32_t (*PROGMON_CB)(int32_t percent, void *pContext);
 typedef int32_t (*ONETOUCH_CB)(int32_t bMore, void *pContext, void *pImageFile);
 
@@ -74,7 +76,9 @@ struct LETTER {
 	int32_t zone;
 	int32_t info;
 	uint32_t ndxChoices, cntChoices;
+	int32_t makeup;	// LETTERMAKEUP bits
 };
+enum LETTERMAKEUP { LM_WORDEND = 1, LM_LINEEND = 2 };
 
 struct HNR_BOXDATA { int32_t box_height, box_width, box_space; };
 struct RLINE { POINT start, end; int32_t width, style; };
@@ -176,6 +180,13 @@ struct Page {
 	std::vector<Zone> ocrZones;	// the zones recognition worked on (kRecGetOCRZone…)
 	std::vector<LETTER> letters;	// the recognized letters (kRecGetLetters)
 	bool recognized = false;
+	// What recognition (recognition.cpp) made besides the letters: the choice and suggestion
+	// strings (entries of a length, that many characters and a separator), the font faces (each
+	// ending with a 0), the text colours (REC_RGB) and the LANG_ENA per LANGUAGES slot used.
+	std::u16string choices, suggestions;
+	std::string fontFaces;
+	std::vector<uint32_t> letterPalette;
+	std::vector<int> languages;
 	Page() = default;
 	Page(const Page &) = delete;
 	Page &operator=(const Page &) = delete;
@@ -216,4 +227,14 @@ RECERR imgFilePage(const std::vector<uint8_t> &data, int n, const char *call, Pi
 RECERR imgEncode(Pix *pix, int format, const std::vector<uint8_t> *append, const char *call, std::vector<uint8_t> &out);
 int imfToIff(int format);	// Leptonica's IFF_ value of an IMF_FORMAT, -1 for none
 int iffToImf(int iff);	// IMF_FORMAT of a Leptonica IFF_ value, -1 for none
+
+// ---- Recognition and letters (recognition.cpp) ----
+#define OCR_NOTRECOGNIZED_ERR MAKE_ERR(MID_OCR, 1)	// the page has no recognition result
+#define OCR_STOPPED_ERR MAKE_ERR(MID_OCR, 2)	// the progress monitor stopped the recognition
+#define OCR_MODULE_ERR MAKE_ERR(MID_OCR, 3)	// the recognition module cannot read the zone
+// Recognizes the page as kRecRecognize does (zone by zone, else the whole page).
+RECERR recognizePage(int sid, Page *page, const char *call);
+// The text of the page's letters in reading order: words separated by a space, lines and zones
+// by '\n'; only those of OCR zone `zone` (-1: all) whose centre lies in area (null: anywhere).
+std::u16string lettersText(const Page *page, int zone = -1, const RECT *area = nullptr);
 #endif
