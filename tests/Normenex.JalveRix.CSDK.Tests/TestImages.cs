@@ -25,12 +25,11 @@ namespace Normenex.JalveRix.CSDK.Tests
         }
 
         /// <summary>
-        /// Black lines of text on white at 300 dpi, one line a string.
+        /// Black lines of text on white, one line a string.
         /// </summary>
         public static Bitmap Text(params string[] lines)
         {
             Bitmap bmp = new Bitmap(1200, 140 + 110 * lines.Length, PixelFormat.Format24bppRgb);
-            bmp.SetResolution(300, 300);
             using (Graphics g = Graphics.FromImage(bmp))
             using (Font font = new Font("DejaVu Sans", 36, GraphicsUnit.Pixel))
             {

@@ -21,7 +21,7 @@ namespace Normenex.JalveRix.CSDK.Tests
 
         class Checker : CHECKWORD_CB
         {
-            public override int CheckWordCallBack(string word, int userdata) { return 1; }
+            public override int CheckWordCallBack(ref string word, int userdata) { return 1; }
         }
 
         [Fact]
