@@ -46,6 +46,10 @@ namespace Normenex.JalveRix.CSDK
         SPL_NODICT_ERR = unchecked((int)0x80040804),
         RSD_NOCARD = unchecked((int)0x80040901),
         RSD_NOTREADY = unchecked((int)0x80040902),
+        FORM_HANDLE_ERR = unchecked((int)0x80040A01),
+        FORM_LIBRARY_ERR = unchecked((int)0x80040A02),
+        FORM_FILE_ERR = unchecked((int)0x80040A03),
+        FORM_NOTEMPLATE_ERR = unchecked((int)0x80040A04),
     }
 
     /// <summary>

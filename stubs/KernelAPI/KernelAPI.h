@@ -179,6 +179,7 @@ struct Zone {
 	BOOL barBinary = 0;
 };
 
+struct FormFind;	// the outcome of kRecFindFormTemplate on a page (templates.cpp)
 struct Page {
 	Pix *img[II_COUNT] = {};
 	int rot = 0;	// quarter turns clockwise from II_ORIGINAL to II_CURRENT, kept by whoever turns it
@@ -186,6 +187,7 @@ struct Page {
 	std::vector<Zone> ocrZones;	// the zones recognition worked on (kRecGetOCRZone…)
 	std::vector<LETTER> letters;	// the recognized letters (kRecGetLetters)
 	Attributes templateAttrs;	// the attributes of the form template found for the page
+	std::shared_ptr<FormFind> formFind;	// the last search for its form template
 	bool recognized = false;
 	Page() = default;
 	Page(const Page &) = delete;
@@ -236,4 +238,10 @@ int iffToImf(int iff);	// IMF_FORMAT of a Leptonica IFF_ value, -1 for none
 // Makes z an anchor: it keeps the content of its bounding box in pix (coordinates of pix) as
 // black and white, the reference that kRecGetAnchorDrift looks for on the page.
 void zoneAnchor(Zone &z, Pix *pix);
+
+// ---- Form templates (templates.cpp) ----
+#define FORM_HANDLE_ERR MAKE_ERR(MID_FORM, 1)	// unknown or freed template or find-result handle
+#define FORM_LIBRARY_ERR MAKE_ERR(MID_FORM, 2)	// the library folder cannot be read
+#define FORM_FILE_ERR MAKE_ERR(MID_FORM, 3)	// a template's zones file is unreadable or wrong
+#define FORM_NOTEMPLATE_ERR MAKE_ERR(MID_FORM, 4)	// no template to load, free or compare, or none found for the page
 #endif
