@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using Normenex.JalveRix.CSDK;
 
 namespace Normenex.JalveRix.CSDK.Example
@@ -38,14 +39,20 @@ namespace Normenex.JalveRix.CSDK.Example
 
                         LETTER[] letters;
                         RecAPI.kRecGetLetters(page, IMAGEINDEX.II_CURRENT, out letters);
-                        char[] text = new char[letters.Length];
-                        for (int i = 0; i < letters.Length; i++)
-                            text[i] = (char)letters[i].code;
-                        Console.WriteLine("{0} letters: {1}", letters.Length, new string(text));
+                        StringBuilder text = new StringBuilder();
+                        foreach (LETTER letter in letters)
+                        {
+                            text.Append((char)letter.code);
+                            if ((letter.makeup & LETTERMAKEUP.LM_LINEEND) != 0)
+                                text.Append('\n');
+                            else if ((letter.makeup & LETTERMAKEUP.LM_WORDEND) != 0)
+                                text.Append(' ');
+                        }
+                        Console.Write("{0} letters:\n{1}", letters.Length, text);
 
                         string zoneText;
                         if (RecAPI.kRecGetOCRZoneText(settings.SID, page, 0, out zoneText) == RECERR.REC_OK)
-                            Console.WriteLine("zone 0: {0}", zoneText);
+                            Console.WriteLine("zone 0: {0}", zoneText.TrimEnd());
 
                         rc = RecAPI.kRecConvert2DTXT(settings.SID, page, args[1]);
                         if (rc != RECERR.REC_OK)

@@ -183,6 +183,7 @@ struct Zone {
 	BOOL barBinary = 0;
 };
 
+struct FormFind;	// the outcome of kRecFindFormTemplate on a page (templates.cpp)
 struct Page {
 	Pix *img[II_COUNT] = {};
 	int rot = 0;	// quarter turns clockwise from II_ORIGINAL to II_CURRENT, kept by whoever turns it
@@ -192,6 +193,8 @@ struct Page {
 	Attributes templateAttrs;	// the attributes of the form template found for the page
 	std::vector<RLINE> lines;	// the lines the last kRecLineRemoval found, in II_CURRENT (kRecGetLineInfo)
 	std::vector<CELL_INFO> frames;	// the frames those lines make (kRecGetFrameInfo)
+
+	std::shared_ptr<FormFind> formFind;	// the last search for its form template
 	bool recognized = false;
 	// What recognition (recognition.cpp) made besides the letters: the choice and suggestion
 	// strings (entries of a length, that many characters and a separator), the font faces (each
@@ -273,4 +276,10 @@ RECERR recognizePage(int sid, Page *page, const char *call);
 // The text of the page's letters in reading order: words separated by a space, lines and zones
 // by '\n'; only those of OCR zone `zone` (-1: all) whose centre lies in area (null: anywhere).
 std::u16string lettersText(const Page *page, int zone = -1, const RECT *area = nullptr);
+
+// ---- Form templates (templates.cpp) ----
+#define FORM_HANDLE_ERR MAKE_ERR(MID_FORM, 1)	// unknown or freed template or find-result handle
+#define FORM_LIBRARY_ERR MAKE_ERR(MID_FORM, 2)	// the library folder cannot be read
+#define FORM_FILE_ERR MAKE_ERR(MID_FORM, 3)	// a template's zones file is unreadable or wrong
+#define FORM_NOTEMPLATE_ERR MAKE_ERR(MID_FORM, 4)	// no template to load, free or compare, or none found for the page
 #endif
