@@ -917,6 +917,16 @@ namespace Normenex.JalveRix.CSDK
 
 #region Classification
         /// <summary>
+        /// Loads the classification project in folder pProjectPath (one subfolder a class, each
+        /// holding sample .txt files) into a new project, which kRecFreeDCProject frees.
+        /// </summary>
+        [DllImport("KernelAPI.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall, EntryPoint="kRecLoadDCProject")]
+        public static extern RECERR kRecLoadDCProject(String pProjectPath, out IntPtr phDCProject);
+
+        [DllImport("KernelAPI.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall, EntryPoint="kRecFreeDCProject")]
+        public static extern RECERR kRecFreeDCProject(IntPtr hDCProject);
+
+        /// <summary>
         /// The engine allocates the CLASSIFY_INFO array; the wrappers free it with _kRecFree.
         /// </summary>
         [DllImport("KernelAPI.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall, EntryPoint="kRecClassifyPage")]

@@ -53,6 +53,10 @@ namespace Normenex.JalveRix.CSDK
         RSD_NAME_ERR = unchecked((int)0x80040904),
         RSD_NOTINIT_ERR = unchecked((int)0x80040905),
         RSD_NOTINSTALLED_ERR = unchecked((int)0x80040906),
+        DC_PROJECT_ERR = unchecked((int)0x80040B01),
+        DC_HANDLE_ERR = unchecked((int)0x80040B02),
+        DC_NOCLASS_ERR = unchecked((int)0x80040B03),
+        DC_NODATA_ERR = unchecked((int)0x80040B04),
     }
 
     /// <summary>

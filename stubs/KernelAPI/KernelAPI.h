@@ -273,4 +273,10 @@ RECERR recognizePage(int sid, Page *page, const char *call);
 // The text of the page's letters in reading order: words separated by a space, lines and zones
 // by '\n'; only those of OCR zone `zone` (-1: all) whose centre lies in area (null: anywhere).
 std::u16string lettersText(const Page *page, int zone = -1, const RECT *area = nullptr);
+
+// ---- Document classification (classify.cpp) ----
+#define DC_PROJECT_ERR MAKE_ERR(MID_DC, 1)	// the project folder is missing or cannot be read
+#define DC_HANDLE_ERR MAKE_ERR(MID_DC, 2)	// unknown or freed project or class handle
+#define DC_NOCLASS_ERR MAKE_ERR(MID_DC, 3)	// no class of the project has sample words
+#define DC_NODATA_ERR MAKE_ERR(MID_DC, 4)	// asked for what the project format does not hold
 #endif
