@@ -57,6 +57,10 @@ namespace Normenex.JalveRix.CSDK
         FORM_LIBRARY_ERR = unchecked((int)0x80040A02),
         FORM_FILE_ERR = unchecked((int)0x80040A03),
         FORM_NOTEMPLATE_ERR = unchecked((int)0x80040A04),
+        DC_PROJECT_ERR = unchecked((int)0x80040B01),
+        DC_HANDLE_ERR = unchecked((int)0x80040B02),
+        DC_NOCLASS_ERR = unchecked((int)0x80040B03),
+        DC_NODATA_ERR = unchecked((int)0x80040B04),
     }
 
     /// <summary>

@@ -282,4 +282,10 @@ std::u16string lettersText(const Page *page, int zone = -1, const RECT *area = n
 #define FORM_LIBRARY_ERR MAKE_ERR(MID_FORM, 2)	// the library folder cannot be read
 #define FORM_FILE_ERR MAKE_ERR(MID_FORM, 3)	// a template's zones file is unreadable or wrong
 #define FORM_NOTEMPLATE_ERR MAKE_ERR(MID_FORM, 4)	// no template to load, free or compare, or none found for the page
+
+// ---- Document classification (classify.cpp) ----
+#define DC_PROJECT_ERR MAKE_ERR(MID_DC, 1)	// the project folder is missing or cannot be read
+#define DC_HANDLE_ERR MAKE_ERR(MID_DC, 2)	// unknown or freed project or class handle
+#define DC_NOCLASS_ERR MAKE_ERR(MID_DC, 3)	// no class of the project has sample words
+#define DC_NODATA_ERR MAKE_ERR(MID_DC, 4)	// asked for what the project format does not hold
 #endif
