@@ -181,6 +181,8 @@ struct Zone {
 	bool ownBars = false;	// bars and barBinary set for the zone (else the SID's bar types apply)
 	int bars[41] = {};	// BAR_ENA per bar type
 	BOOL barBinary = 0;
+	std::vector<CELL_INFO> cells;	// a table zone's cells (tables.cpp); none: one cell, the zone's box
+	std::vector<COMB_CELL_INFO> combs;	// a table zone's comb cells (tables.cpp)
 };
 
 struct Page {
@@ -273,4 +275,14 @@ RECERR recognizePage(int sid, Page *page, const char *call);
 // The text of the page's letters in reading order: words separated by a space, lines and zones
 // by '\n'; only those of OCR zone `zone` (-1: all) whose centre lies in area (null: anywhere).
 std::u16string lettersText(const Page *page, int zone = -1, const RECT *area = nullptr);
+
+// ---- Tables and cells (tables.cpp) ----
+#define TABLE_NOTTABLE_ERR MAKE_ERR(MID_OCR, 0x51)	// the zone is not a table (ZONE.type WT_TABLE)
+#define TABLE_CELLINDEX_ERR MAKE_ERR(MID_OCR, 0x52)	// no cell with that index in the table
+// Cells that overlap or leave the table, a split line that crosses no cell, cells that do not
+// merge into a rectangle:
+#define TABLE_GRID_ERR MAKE_ERR(MID_OCR, 0x53)
+// The areas that recognition reads in a table zone: its cells (the zone's box when it has none),
+// each without the ruling lines along its edges in pix (II_CURRENT).
+std::vector<RECT> tableAreas(const Zone &z, Pix *pix);
 #endif

@@ -1,8 +1,9 @@
 // stubs/KernelAPI: recognition and letters (job 6). kRecRecognize hands the page's II_CURRENT
 // image to Tesseract through its C API, with the models of the enabled Kernel.Languages (Tesseract
 // finds them in TESSDATA_PREFIX or its own default folder): zone by zone when the page has user
-// zones (each becomes the OCR zone of the same number), else the whole page, whose text blocks
-// become the OCR zones. Every character Tesseract reads is a LETTER in II_CURRENT coordinates.
+// zones (each becomes the OCR zone of the same number; a table zone is read cell by cell, see
+// tables.cpp), else the whole page, whose text blocks become the OCR zones. Every character
+// Tesseract reads is a LETTER in II_CURRENT coordinates.
 // How the settings steer it:
 // - Kernel.Languages: the models loaded; an enabled language without a model is CHR_LANGUAGE_ERR.
 // - The zone's filter, else Kernel.Chr.DefaultFilter (CHR_FILTER bits), and Kernel.Chr.FilterPlus
@@ -501,7 +502,7 @@ RECERR recognizeParts(Run &r)
 		if (z.zone.rm == RM_OMR)
 			readMark(r, z.zone, r.part);
 		else
-			for (const RECT &rc : z.rects)
+			for (const RECT &rc : z.zone.type == WT_TABLE ? tableAreas(z, r.pix) : z.rects)
 				CHECK(readText(r, &rc, r.part, z.zone, false));
 		finishWords(r, from, &z.zone);
 		if (r.part + 1 < r.parts && !report(r, (r.part + 1) * 100 / r.parts))
