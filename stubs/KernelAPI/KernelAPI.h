@@ -181,6 +181,8 @@ struct Zone {
 	bool ownBars = false;	// bars and barBinary set for the zone (else the SID's bar types apply)
 	int bars[41] = {};	// BAR_ENA per bar type
 	BOOL barBinary = 0;
+	std::vector<CELL_INFO> cells;	// a table zone's cells (tables.cpp); none: one cell, the zone's box
+	std::vector<COMB_CELL_INFO> combs;	// a table zone's comb cells (tables.cpp)
 };
 
 struct FormFind;	// the outcome of kRecFindFormTemplate on a page (templates.cpp)
@@ -252,6 +254,8 @@ int iffToImf(int iff);	// IMF_FORMAT of a Leptonica IFF_ value, -1 for none
 // Makes z an anchor: it keeps the content of its bounding box in pix (coordinates of pix) as
 // black and white, the reference that kRecGetAnchorDrift looks for on the page.
 void zoneAnchor(Zone &z, Pix *pix);
+// r of image from as a rectangle of image to; both are checked image indices.
+RECT mapRect(Page *page, int from, int to, const RECT &r);
 
 // ---- Scanner (scanner.cpp) ----
 #define RSD_VALUE_ERR MAKE_ERR(MID_RSD, 3)	// a value outside the scanner's capabilities
@@ -288,4 +292,14 @@ std::u16string lettersText(const Page *page, int zone = -1, const RECT *area = n
 #define DC_HANDLE_ERR MAKE_ERR(MID_DC, 2)	// unknown or freed project or class handle
 #define DC_NOCLASS_ERR MAKE_ERR(MID_DC, 3)	// no class of the project has sample words
 #define DC_NODATA_ERR MAKE_ERR(MID_DC, 4)	// asked for what the project format does not hold
+
+// ---- Tables and cells (tables.cpp) ----
+#define TABLE_NOTTABLE_ERR MAKE_ERR(MID_OCR, 0x51)	// the zone is not a table (ZONE.type WT_TABLE)
+#define TABLE_CELLINDEX_ERR MAKE_ERR(MID_OCR, 0x52)	// no cell with that index in the table
+// Cells that overlap or leave the table, a split line that crosses no cell, cells that do not
+// merge into a rectangle:
+#define TABLE_GRID_ERR MAKE_ERR(MID_OCR, 0x53)
+// The areas that recognition reads in a table zone: its cells (the zone's box when it has none),
+// each without the ruling lines along its edges in pix (II_CURRENT).
+std::vector<RECT> tableAreas(const Zone &z, Pix *pix);
 #endif

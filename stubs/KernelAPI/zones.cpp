@@ -61,7 +61,7 @@ static RECERR checkIi(int ii, const char *call)
 }
 
 // r of image from as a rectangle of image to; both are checked image indices.
-static RECT mapRect(Page *page, int from, int to, const RECT &r)
+RECT mapRect(Page *page, int from, int to, const RECT &r)
 {
 	auto same = [](int ii) { return ii == II_CURRENT || ii == II_BW; };
 	if (same(from) && same(to))
