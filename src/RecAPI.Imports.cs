@@ -631,7 +631,8 @@ namespace Normenex.JalveRix.CSDK
 
         /// <summary>
         /// pImageFiles is a null-terminated list of UTF-16 path pointers, or IntPtr.Zero; the
-        /// callback is a delegate or IntPtr.Zero: four bindings of one entry point.
+        /// callback is a delegate or IntPtr.Zero: four bindings of one entry point. pTemplate
+        /// names a settings file whose values apply to this run only (null: none).
         /// </summary>
         [DllImport("KernelAPI.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall, EntryPoint="kRecProcessPages")]
         private static extern RECERR _kRecProcessPages(Int32 sid, String pDocFile, [In] IntPtr[] pImageFiles, ONETOUCH_CB.CallBackDelegate callback, IntPtr pContext, String pTemplate);

@@ -43,6 +43,8 @@ namespace Normenex.JalveRix.CSDK
         OCR_NOTRECOGNIZED_ERR = unchecked((int)0x80040601),
         OCR_STOPPED_ERR = unchecked((int)0x80040602),
         OCR_MODULE_ERR = unchecked((int)0x80040603),
+        DTXT_FORMAT_ERR = unchecked((int)0x80040701),
+        DTXT_FILE_ERR = unchecked((int)0x80040702),
         SPL_NOMORE_WARN = 0x0801,
         SPL_FILE_ERR = unchecked((int)0x80040802),
         SPL_NOTFOUND_ERR = unchecked((int)0x80040803),
@@ -464,6 +466,12 @@ namespace Normenex.JalveRix.CSDK
 
 #region Output documents
 
+    /// <summary>
+    /// Formats of the documents that kRecConvert2DTXT, kRecProcessPages and
+    /// kRecMakePagesSearchable write: plain text (UTF-8, a form feed between pages), a CSV row per
+    /// word (page, line, box, word), and a PDF with the page image over its text, which the
+    /// stand-in does not write (DTXT_FORMAT_ERR).
+    /// </summary>
     public enum DTXTOUTPUTFORMATS { DTXT_TXTS, DTXT_TXTCSV, DTXT_PDFIOT }
 
     public enum OUTPUTLEVEL { OL_AUTO, OL_TRUEPAGE, OL_FLOWING, OL_PLAIN }

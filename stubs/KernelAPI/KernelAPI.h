@@ -60,7 +60,9 @@ struct VDICTDESC { char desc[64]; };
 // write a changed word into it, and answers non-zero to accept the word.
 typedef int32_t (*CHECKWORD_CB)(char16_t *word, int32_t size, int32_t userdata);
 typedef int32_t (*PROGMON_CB)(int32_t percent, void *pContext);
-typedef int32_t (*ONETOUCH_CB)(int32_t bMore, void *pContext, void *pImageFile);
+// pImageFile: the slot where the callback puts the name of the next image file (UTF-16, the
+// callback's own memory, valid until its next call) when bMore is 0; null: no name wanted.
+typedef int32_t (*ONETOUCH_CB)(int32_t bMore, void *pContext, const char16_t **pImageFile);
 
 struct ZONE {
 	RECT rectBBox;
@@ -273,4 +275,10 @@ RECERR recognizePage(int sid, Page *page, const char *call);
 // The text of the page's letters in reading order: words separated by a space, lines and zones
 // by '\n'; only those of OCR zone `zone` (-1: all) whose centre lies in area (null: anywhere).
 std::u16string lettersText(const Page *page, int zone = -1, const RECT *area = nullptr);
+
+// ---- Output documents (output.cpp) ----
+#define DTXT_FORMAT_ERR MAKE_ERR(MID_DTXT, 1)	// a document format the stand-in does not write or add to
+#define DTXT_FILE_ERR MAKE_ERR(MID_DTXT, 2)	// the document file cannot be written
+// RPPERRORS of kRecGetRPPErrorList: obj is the image file's number in the run (from 0: the list's,
+// then the callback's), page its page (from 0), or -1 when the file itself failed.
 #endif
