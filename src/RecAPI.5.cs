@@ -837,12 +837,12 @@ namespace Normenex.JalveRix.CSDK
             Boolean bReturnTrue = CallBack(bMore != 0, out imageFile);
 
             // A file name is allocated only when bMore is zero and the callback gave a non-empty
-            // name, and written to the engine's slot that pImageFile points to (none when null);
-            // otherwise nothing is held after this call.
+            // name, and written to the engine's slot that pImageFile points to; otherwise nothing
+            // is held after this call.
             if (bMore == 0 && imageFile != null && imageFile.Length > 0)
             {
                 currentString = Marshal.StringToHGlobalUni(imageFile);
-                if (pImageFile != IntPtr.Zero) Marshal.WriteIntPtr(pImageFile, currentString);
+                Marshal.WriteIntPtr(pImageFile, currentString);
             }
             // The delegate returns int, so the Boolean is sent as 1 or 0.
             return bReturnTrue ? 1 : 0;

@@ -508,6 +508,7 @@ KAPI RECERR kRecGetScanStandardPaperSize(int32_t paper, SIZE *size)
 // cannot be read fails the scan, or is skipped with ScanErrorMode.
 KAPI RECERR kRecScanPages(int sid, const char16_t *pImgFile, int32_t format, ONETOUCH_CB cb, void *ctx)
 {
+	const char16_t *handed = nullptr;	// a file name the callback may hand over; scanning has no use for it
 	const char *call = "kRecScanPages";
 	Scan v;
 	std::string dir;
@@ -562,7 +563,7 @@ KAPI RECERR kRecScanPages(int sid, const char16_t *pImgFile, int32_t format, ONE
 			return rc;
 		if (!progress(sid, (int)((i + 1) * 100 / list.size())))
 			break;
-		if (rc == REC_OK && !(cb ? cb(adf && i + 1 < list.size(), ctx, nullptr) != 0 : adf))
+		if (rc == REC_OK && !(cb ? cb(adf && i + 1 < list.size(), ctx, &handed) != 0 : adf))
 			break;
 	}
 	return REC_OK;
