@@ -657,3 +657,17 @@ KAPI RECERR kRecSetImgPalette(void *hPage, const uint8_t *pal)
 	pixSetColormap(cur, cmap);
 	return REC_OK;
 }
+
+// Whether the pages of collection sid are MOR-coded faxes (the Kernel.Img.MORFaxed setting).
+KAPI RECERR kRecGetMorFaxed(int sid, BOOL *faxed)
+{
+	if (!faxed)
+		return fail(API_PARAMETER_ERR, "kRecGetMorFaxed", "no place for the flag");
+	return settingInts(sid, "Kernel.Img.MORFaxed", faxed, 1, false, "kRecGetMorFaxed");
+}
+
+KAPI RECERR kRecSetMorFaxed(int sid, BOOL faxed)
+{
+	int v = faxed != 0;
+	return settingInts(sid, "Kernel.Img.MORFaxed", &v, 1, true, "kRecSetMorFaxed");
+}

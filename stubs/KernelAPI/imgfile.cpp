@@ -362,3 +362,19 @@ KAPI RECERR kRecSaveImgAreaF(int sid, const char *file, int format, void *hPage,
 	RECERR rc = saveArea(sid, format, hPage, ii, r, &old, call, out);
 	return rc == REC_OK ? imgFileWrite(name, call, out) : rc;
 }
+
+// The file name extensions of an IMF_FORMAT, separated by semicolons, as malloc'ed UTF-16.
+KAPI RECERR kRecGetImgFileExtensions(int format, char16_t **extensions)
+{
+	static const char *const ext[FF_COUNT] = {"bmp", "tif;tiff", "tif;tiff", "png", "jpg;jpeg", "gif", "pnm;pbm;pgm;ppm", "pdf"};
+	if (!extensions)
+		return fail(API_PARAMETER_ERR, "kRecGetImgFileExtensions", "no place for the extensions");
+	*extensions = nullptr;
+	if (format < 0 || format >= FF_COUNT)
+		return fail(IMF_FORMAT_ERR, "kRecGetImgFileExtensions", "no image file format " + std::to_string(format));
+	std::u16string s = utf16(ext[format]);
+	*extensions = (char16_t *)malloc((s.size() + 1) * sizeof(char16_t));
+	std::copy(s.begin(), s.end(), *extensions);
+	(*extensions)[s.size()] = 0;
+	return REC_OK;
+}

@@ -16,6 +16,7 @@
 #include <cerrno>
 #include <cstdio>
 #include <cstdlib>
+#include <cstring>
 #include <leptonica/allheaders.h>
 #include "KernelAPI.h"
 
@@ -33,6 +34,7 @@ KAPI RECERR kRecTransformCoordinates(void *hPage, int iiDst, int iiSrc, int n, P
 namespace {
 
 enum { DTXT_TXTS, DTXT_TXTCSV, DTXT_PDFIOT };
+const char *const formatNames[] = {"txt", "csv"};	// the APIPlus names of DTXT_TXTS and DTXT_TXTCSV
 const std::string csvHeader = "page,line,left,top,right,bottom,text\n";
 
 thread_local std::vector<RPPERRORS> rppErrors;	// of the last kRecProcessPages(Ex) of the thread
@@ -294,4 +296,16 @@ KAPI RECERR kRecMakePagesSearchable(int sid, const char *file, int32_t fromPage,
 		doc = csvHeader + before + rows + after;
 	}
 	return docWrite(file, doc, call);
+}
+
+// The APIPlus names of the document formats the stand-in writes, separated by commas.
+KAPI RECERR RecGetAllOutputFormats(char **formats)
+{
+	if (!formats)
+		return fail(API_PARAMETER_ERR, "RecGetAllOutputFormats", "no place for the list");
+	std::string list;
+	for (const char *name : formatNames)
+		list += (list.empty() ? "" : ",") + std::string(name);
+	*formats = strdup(list.c_str());
+	return REC_OK;
 }

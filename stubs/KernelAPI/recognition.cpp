@@ -749,3 +749,18 @@ KAPI RECERR kRecGetPageLanguages(void *hPage, int32_t *ena)
 	std::copy(page->languages.begin(), page->languages.end(), ena);
 	return REC_OK;
 }
+
+// The name of the training file, the Kernel.OcrMgr.Training.FileName setting of sid.
+KAPI RECERR kRecGetTrainingFileName(int sid, char *buf, int32_t size)
+{
+	const char *call = "kRecGetTrainingFileName";
+	std::string name;
+	if (!buf || size <= 0)
+		return fail(API_PARAMETER_ERR, call, "no buffer");
+	if (!settingString(sid, "Kernel.OcrMgr.Training.FileName", name))
+		return fail(API_PARAMETER_ERR, call, "no settings collection " + std::to_string(sid));
+	if ((int32_t)name.size() >= size)
+		return fail(API_PARAMETER_ERR, call, "the buffer holds " + std::to_string(size) + " characters, the name " + std::to_string(name.size()));
+	strcpy(buf, name.c_str());
+	return REC_OK;
+}

@@ -99,6 +99,14 @@ namespace Normenex.JalveRix.CSDK.Tests
                     Enumerable.Range(0, langs.Length).Where(i => langs[i]).ToArray());
                 s.OutputLevel = OUTPUTLEVEL.OL_PLAIN;
                 Assert.Equal(OUTPUTLEVEL.OL_PLAIN, s.OutputLevel);
+                s.MORFax = true;
+                Assert.True(s.MORFax);
+                Assert.False(Settings.Base.MORFax);
+                s.TrainingFileName = "fonts.trn";
+                string training;
+                Assert.Equal(RECERR.REC_OK, RecAPI.kRecGetTrainingFileName(s.SID, out training));
+                Assert.Equal("fonts.trn", training);
+                Assert.Contains(Settings.Default.OutputFormat, Settings.AllOutputFormats);
             }
         }
 
