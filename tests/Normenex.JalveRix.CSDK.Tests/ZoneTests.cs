@@ -70,6 +70,31 @@ namespace Normenex.JalveRix.CSDK.Tests
         }
 
         [Fact]
+        public void OcrZonesAreTheRecognizedUserZones()
+        {
+            IntPtr page = TestImages.Load(TestImages.Text("Invoice 42", "Total 17"));
+            Ok(kRecInsertZone(page, Cur, Zone(R(40, 50, 700, 150)), 0));
+            Ok(kRecInsertZone(page, Cur, Zone(R(40, 160, 700, 260)), 1));
+            Ok(kRecRecognize(0, page));
+            ZONE z;
+            RECT[] layout;
+            string text;
+            Ok(kRecGetOCRZoneInfo(page, Cur, out z, 1));
+            Assert.Equal(R(40, 160, 700, 260), z.rectBBox);
+            Ok(kRecGetOCRZoneLayout(page, Cur, out layout, 1));
+            Assert.Equal(new[] { R(40, 160, 700, 260) }, layout);
+            Ok(kRecGetOCRZoneText(0, page, 1, out text));
+            Assert.Equal("Total 17", text.Trim());
+
+            z.rectBBox = R(40, 50, 700, 260);
+            Ok(kRecUpdateOCRZone(page, Cur, z, 1));
+            POINT[] pts;
+            Ok(kRecGetOCRZoneNodeArray(page, Cur, out pts, 1));
+            Assert.Equal(new[] { 40, 50, 700, 50, 700, 260, 40, 260 }, Xy(pts));
+            Ok(kRecFreeImg(page));
+        }
+
+        [Fact]
         public void LayoutRoundTrip()
         {
             IntPtr page = TestImages.Load(TestImages.Text("Invoice 42", "Total 17"));
