@@ -726,8 +726,10 @@ namespace Normenex.JalveRix.CSDK
         {
             string w = Marshal.PtrToStringUni(word);
             int ok = CheckWordCallBack(ref w, userdata);
-            char[] changed = ((w ?? "") + "\0").ToCharArray();
-            Marshal.Copy(changed, 0, word, Math.Min(changed.Length, size - 1));
+            char[] changed = (w ?? "").ToCharArray();
+            int n = Math.Min(changed.Length, size - 1);
+            Marshal.Copy(changed, 0, word, n);
+            Marshal.WriteInt16(word, 2 * n, 0);
             return ok;
         }
     }
