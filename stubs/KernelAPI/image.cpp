@@ -259,7 +259,9 @@ RECERR pagePix(int sid, Page *page, int ii, const char *call, Pix *&pix)
 		float s = std::min((float)w / cw, (float)h / ch);
 		int tw = std::max(1, (int)(cw * s)), th = std::max(1, (int)(ch * s));
 		Pix *c32 = pixConvertTo32(cur), *small = pixStretch(c32, tw, th, 3), *canvas = pixCreate(w, h, 32);
-		pixSetAllArbitrary(canvas, (l_uint32)color << 8 | 0xFF);
+		l_uint32 fill;
+		composeRGBPixel(color & 0xFF, color >> 8 & 0xFF, color >> 16 & 0xFF, &fill);	// REC_RGB order: red in the low byte
+		pixSetAllArbitrary(canvas, fill);
 		pixRasterop(canvas, (w - tw) / 2, (h - th) / 2, tw, th, PIX_SRC, small, 0, 0);
 		pixSetResolution(canvas, (int)lround(pixGetXRes(cur) * s), (int)lround(pixGetYRes(cur) * s));
 		made = pixToBpp(canvas, bpp, 128);
@@ -549,14 +551,15 @@ KAPI RECERR kRecTransformImgPalette(int sid, void *hPage, int ii, const RECT *r,
 }
 
 // Maps a point of image ii into II_CURRENT (back = false) or from it (back = true).
-static void mapPoint(int sid, Page *page, int ii, double &x, double &y, bool back)
+static RECERR mapPoint(int sid, Page *page, int ii, double &x, double &y, bool back)
 {
 	Pix *cur = page->img[II_CURRENT];
 	double cw = pixGetWidth(cur), ch = pixGetHeight(cur);
 	if (ii == II_THUMBNAIL) {
 		Pix *t;
-		if (!page->img[II_THUMBNAIL] && pagePix(sid, page, II_THUMBNAIL, "kRecTransformCoordinates", t) != REC_OK)
-			return;
+		RECERR rc = page->img[II_THUMBNAIL] ? REC_OK : pagePix(sid, page, II_THUMBNAIL, "kRecTransformCoordinates", t);
+		if (rc != REC_OK)
+			return rc;
 		t = page->img[II_THUMBNAIL];
 		double tw = pixGetWidth(t), th = pixGetHeight(t), s = std::min(tw / cw, th / ch);
 		double ox = (tw - (int)(cw * s)) / 2, oy = (th - (int)(ch * s)) / 2;
@@ -583,6 +586,7 @@ static void mapPoint(int sid, Page *page, int ii, double &x, double &y, bool bac
 			x *= cw / rw, y *= ch / rh;
 		}
 	}
+	return REC_OK;
 }
 
 // Points of iiDst (where they are) are moved into iiSrc (where they go), as the wrapper's
@@ -597,8 +601,11 @@ KAPI RECERR kRecTransformCoordinates(void *hPage, int iiDst, int iiSrc, int n, P
 		return fail(API_PARAMETER_ERR, "kRecTransformCoordinates", "image index or points out of range");
 	for (int k = 0; k < n; k++) {
 		double x = pts[k].x, y = pts[k].y;
-		mapPoint(0, page, iiDst, x, y, false);
-		mapPoint(0, page, iiSrc, x, y, true);
+		rc = mapPoint(0, page, iiDst, x, y, false);
+		if (rc == REC_OK)
+			rc = mapPoint(0, page, iiSrc, x, y, true);
+		if (rc != REC_OK)
+			return rc;
 		pts[k] = POINT{(int32_t)lround(x), (int32_t)lround(y)};
 	}
 	return REC_OK;

@@ -6,6 +6,7 @@
 #include <cstdio>
 #include <cstdlib>
 #include <cstring>
+#include <fstream>
 #include <mutex>
 #include <set>
 #include <vector>
@@ -89,6 +90,16 @@ Node *find(Node *from, const std::string &path, bool create)
 	return n;
 }
 
+enum { STSF_READONLY = 1, STSF_NOSAVE = 4 };
+
+bool isElement(Node *n, int v)
+{
+	for (auto &e : n->elems)
+		if (e.second == v)
+			return true;
+	return false;
+}
+
 // Parses the text of a value for the node's type; false when it does not fit.
 bool parse(Node *n, const std::string &text, Value &v)
 {
@@ -108,6 +119,9 @@ bool parse(Node *n, const std::string &text, Value &v)
 		if (end == p || *end)
 			return false;
 	}
+	for (int x : v.i)
+		if ((n->type == STS_ENUM || n->type == STS_ARRAY_ENUM) && !isElement(n, x))
+			return false;
 	return true;
 }
 
@@ -175,6 +189,18 @@ RECERR sidOk(int sid, const char *call)
 {
 	if (sid < 0 || sid >= MAXSID || !used[sid])
 		return fail(API_PARAMETER_ERR, call, "no settings collection " + std::to_string(sid));
+	return REC_OK;
+}
+
+// A setting that a call may change to the count values v: not read-only, and each value an
+// element where the setting is an enum or an enum array.
+RECERR writable(Node *n, const int *v, int count, const char *call)
+{
+	if (n->flags & STSF_READONLY)
+		return fail(STSMN_PARAMETER_ERR, call, "'" + n->fullName + "' is read-only");
+	for (int k = 0; (n->type == STS_ENUM || n->type == STS_ARRAY_ENUM) && k < count; k++)
+		if (!isElement(n, v[k]))
+			return fail(STSMN_PARAMETER_ERR, call, std::to_string(v[k]) + " is no element of '" + n->fullName + "'");
 	return REC_OK;
 }
 
@@ -467,7 +493,7 @@ KAPI RECERR kRecSettingGetSymbolic(int sid, void *h, char *buf, uint32_t *size)
 }
 
 // Get and set of single values. Bool and enum settings hold ints; an enum value must name one
-// of its elements.
+// of its elements; a read-only setting refuses every set.
 KAPI RECERR kRecSettingSetInt(int sid, void *h, int v)
 {
 	LOCK;
@@ -476,13 +502,7 @@ KAPI RECERR kRecSettingSetInt(int sid, void *h, int v)
 	CHECK(sidOk(sid, "kRecSettingSetInt"));
 	if (!isIntLike(n->type))
 		return typeErr(n, "kRecSettingSetInt");
-	if (n->type == STS_ENUM) {
-		bool ok = false;
-		for (auto &e : n->elems)
-			ok |= e.second == v;
-		if (!ok)
-			return fail(STSMN_PARAMETER_ERR, "kRecSettingSetInt", std::to_string(v) + " is no element of '" + n->fullName + "'");
-	}
+	CHECK(writable(n, &v, 1, "kRecSettingSetInt"));
 	n->vals[sid].i[0] = v;
 	return REC_OK;
 }
@@ -518,6 +538,7 @@ KAPI RECERR kRecSettingSetDouble(int sid, void *h, double v)
 	CHECK(sidOk(sid, "kRecSettingSetDouble"));
 	if (n->type != STS_DOUBLE)
 		return typeErr(n, "kRecSettingSetDouble");
+	CHECK(writable(n, nullptr, 0, "kRecSettingSetDouble"));
 	n->vals[sid].d[0] = v;
 	return REC_OK;
 }
@@ -553,6 +574,7 @@ KAPI RECERR kRecSettingSetString(int sid, void *h, const char *v)
 	CHECK(sidOk(sid, "kRecSettingSetString"));
 	if (n->type != STS_STRING)
 		return typeErr(n, "kRecSettingSetString");
+	CHECK(writable(n, nullptr, 0, "kRecSettingSetString"));
 	n->vals[sid].s = v ? v : "";
 	return REC_OK;
 }
@@ -565,7 +587,9 @@ KAPI RECERR kRecSettingGetString(int sid, void *h, const char **v)
 	CHECK(sidOk(sid, "kRecSettingGetString"));
 	if (n->type != STS_STRING)
 		return typeErr(n, "kRecSettingGetString");
-	*v = n->vals[sid].s.c_str();
+	static thread_local std::string copy;	// the caller reads it after the lock is gone
+	copy = n->vals[sid].s;
+	*v = copy.c_str();
 	return REC_OK;
 }
 
@@ -588,6 +612,7 @@ KAPI RECERR kRecSettingSetUString(int sid, void *h, const char16_t *v)
 	CHECK(sidOk(sid, "kRecSettingSetUString"));
 	if (n->type != STS_USTRING)
 		return typeErr(n, "kRecSettingSetUString");
+	CHECK(writable(n, nullptr, 0, "kRecSettingSetUString"));
 	n->vals[sid].u = v ? v : u"";
 	return REC_OK;
 }
@@ -600,7 +625,9 @@ KAPI RECERR kRecSettingGetUString(int sid, void *h, const char16_t **v)
 	CHECK(sidOk(sid, "kRecSettingGetUString"));
 	if (n->type != STS_USTRING)
 		return typeErr(n, "kRecSettingGetUString");
-	*v = n->vals[sid].u.c_str();
+	static thread_local std::u16string copy;
+	copy = n->vals[sid].u;
+	*v = copy.c_str();
 	return REC_OK;
 }
 
@@ -645,6 +672,7 @@ KAPI RECERR kRecSettingSetIntArray(int sid, void *h, const int *v)
 	LOCK;
 	Node *n;
 	CHECK(arrayNode(sid, h, false, -1, "kRecSettingSetIntArray", n));
+	CHECK(writable(n, v, n->size, "kRecSettingSetIntArray"));
 	n->vals[sid].i.assign(v, v + n->size);
 	return REC_OK;
 }
@@ -654,7 +682,9 @@ KAPI RECERR kRecSettingGetIntArray(int sid, void *h, const int **v)
 	LOCK;
 	Node *n;
 	CHECK(arrayNode(sid, h, false, -1, "kRecSettingGetIntArray", n));
-	*v = n->vals[sid].i.data();
+	static thread_local std::vector<int> copy;
+	copy = n->vals[sid].i;
+	*v = copy.data();
 	return REC_OK;
 }
 
@@ -672,6 +702,7 @@ KAPI RECERR kRecSettingSetIntArrayAt(int sid, void *h, int index, int v)
 	LOCK;
 	Node *n;
 	CHECK(arrayNode(sid, h, false, index, "kRecSettingSetIntArrayAt", n));
+	CHECK(writable(n, &v, 1, "kRecSettingSetIntArrayAt"));
 	n->vals[sid].i[index] = v;
 	return REC_OK;
 }
@@ -699,6 +730,7 @@ KAPI RECERR kRecSettingSetDoubleArray(int sid, void *h, const double *v)
 	LOCK;
 	Node *n;
 	CHECK(arrayNode(sid, h, true, -1, "kRecSettingSetDoubleArray", n));
+	CHECK(writable(n, nullptr, 0, "kRecSettingSetDoubleArray"));
 	n->vals[sid].d.assign(v, v + n->size);
 	return REC_OK;
 }
@@ -708,7 +740,9 @@ KAPI RECERR kRecSettingGetDoubleArray(int sid, void *h, const double **v)
 	LOCK;
 	Node *n;
 	CHECK(arrayNode(sid, h, true, -1, "kRecSettingGetDoubleArray", n));
-	*v = n->vals[sid].d.data();
+	static thread_local std::vector<double> copy;
+	copy = n->vals[sid].d;
+	*v = copy.data();
 	return REC_OK;
 }
 
@@ -726,6 +760,7 @@ KAPI RECERR kRecSettingSetDoubleArrayAt(int sid, void *h, int index, double v)
 	LOCK;
 	Node *n;
 	CHECK(arrayNode(sid, h, true, index, "kRecSettingSetDoubleArrayAt", n));
+	CHECK(writable(n, nullptr, 0, "kRecSettingSetDoubleArrayAt"));
 	n->vals[sid].d[index] = v;
 	return REC_OK;
 }
@@ -964,7 +999,7 @@ KAPI RECERR kRecSettingSaveW(int sid, void *h, const char16_t *file, BOOL all, B
 	if (!f)
 		return fail(STSMN_FILE_ERR, "kRecSettingSaveW", "cannot write '" + utf8(file) + "'", errno);
 	walk(n, true, [&](Node *m) {
-		if (m->isSetting && (all || !(m->vals[sid] == m->def)))
+		if (m->isSetting && !(m->flags & STSF_NOSAVE) && (all || !(m->vals[sid] == m->def)))
 			fprintf(f, "%s=%s\n", m->fullName.c_str(), escape(format(m, m->vals[sid])).c_str());
 	});
 	return fclose(f) == 0 ? REC_OK : fail(STSMN_FILE_ERR, "kRecSettingSaveW", "cannot write '" + utf8(file) + "'", errno);
@@ -977,14 +1012,13 @@ KAPI RECERR kRecSettingLoad(int sid, const char16_t *file)
 	LOCK;
 	build();
 	CHECK(sidOk(sid, "kRecSettingLoad"));
-	FILE *f = fopen(utf8(file).c_str(), "r");
+	std::ifstream f(utf8(file));
 	if (!f)
 		return fail(STSMN_FILE_ERR, "kRecSettingLoad", "cannot read '" + utf8(file) + "'", errno);
 	RECERR rc = REC_OK;
-	char buf[8192];
-	while (rc == REC_OK && fgets(buf, sizeof buf, f)) {
-		std::string line(buf);
-		while (!line.empty() && (line.back() == '\n' || line.back() == '\r'))
+	std::string line;
+	while (rc == REC_OK && std::getline(f, line)) {
+		while (!line.empty() && line.back() == '\r')
 			line.pop_back();
 		size_t eq = line.find('=');
 		if (line.empty())
@@ -1002,6 +1036,5 @@ KAPI RECERR kRecSettingLoad(int sid, const char16_t *file)
 		else
 			m->vals[sid] = v;
 	}
-	fclose(f);
 	return rc;
 }

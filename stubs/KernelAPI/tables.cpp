@@ -186,7 +186,10 @@ RECERR splitters(void *hPage, int ii, int n, int32_t **out, int32_t *count, bool
 		v.push_back(horizontal ? r.top : r.left), v.push_back(horizontal ? r.bottom : r.right);
 	}
 	std::sort(v.begin(), v.end()), v.erase(std::unique(v.begin(), v.end()), v.end());
-	v.erase(v.begin()), v.pop_back();
+	if (v.size() > 1)	// the outermost two edges are no splitters
+		v.erase(v.begin()), v.pop_back();
+	else
+		v.clear();
 	*out = dupArray(v, count);
 	return REC_OK;
 }

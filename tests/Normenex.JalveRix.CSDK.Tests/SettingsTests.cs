@@ -148,6 +148,7 @@ namespace Normenex.JalveRix.CSDK.Tests
             Settings.CreateString(root, "Name", STSFLAGS.STSF_NONE, "abc");
             Assert.Equal(new[] { "Test.Tree.Count", "Test.Tree.Name" }, Settings.GetChildren("Test.Tree"));
             Assert.True(Settings.IsFlagSet(root, STSFLAGS.STSF_READONLY));
+            Assert.Equal(RECERR.STSMN_PARAMETER_ERR, Assert.Throws<SettingException>(() => Settings.Base.SetBool("Test.Tree", false)).rc);
             Assert.Equal("abc", Settings.Base.GetString("Test.Tree.Name"));
 
             SettingException e = Assert.Throws<SettingException>(() => Settings.DeleteSetting("Test.Tree"));
@@ -169,12 +170,14 @@ namespace Normenex.JalveRix.CSDK.Tests
                     a.JPGQuality = 12;
                     a.SetString("Global.UILanguage", "fr");
                     a.SetLanguages(LANGUAGES.LANG_SPA);
+                    a.TrainingFileName = new string('x', 9000);
                     a.Save(file);
                     Assert.DoesNotContain("Kernel.Imf.WMP.Quality", File.ReadAllText(file));
                     b.Load(file);
                     Assert.Equal(12, b.JPGQuality);
                     Assert.Equal("fr", b.GetString("Global.UILanguage"));
                     Assert.Equal(b.Languages, a.Languages);
+                    Assert.Equal(9000, b.TrainingFileName.Length);
                 }
             }
             finally
