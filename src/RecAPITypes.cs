@@ -58,6 +58,7 @@ namespace Normenex.JalveRix.CSDK
         RSD_NAME_ERR = unchecked((int)0x80040904),
         RSD_NOTINIT_ERR = unchecked((int)0x80040905),
         RSD_NOTINSTALLED_ERR = unchecked((int)0x80040906),
+        RSD_STOPPED_ERR = unchecked((int)0x80040907),
         FORM_HANDLE_ERR = unchecked((int)0x80040A01),
         FORM_LIBRARY_ERR = unchecked((int)0x80040A02),
         FORM_FILE_ERR = unchecked((int)0x80040A03),

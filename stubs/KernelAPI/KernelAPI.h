@@ -264,6 +264,7 @@ RECT mapRect(Page *page, int from, int to, const RECT &r);
 #define RSD_NAME_ERR MAKE_ERR(MID_RSD, 4)	// no scanner of that name
 #define RSD_NOTINIT_ERR MAKE_ERR(MID_RSD, 5)	// scanner support not initialized (kRecScanInit)
 #define RSD_NOTINSTALLED_ERR MAKE_ERR(MID_RSD, 6)	// a scanner not set up through the wizard
+#define RSD_STOPPED_ERR MAKE_ERR(MID_RSD, 7)	// the progress monitor stopped the scan
 // The scanner values of collection sid back to their defaults; sid < 0: of every collection, and
 // scanner support and the wizard's set-up end too (kRecQuit).
 void scannerReset(int sid);

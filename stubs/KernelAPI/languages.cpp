@@ -783,6 +783,8 @@ KAPI RECERR kRecDeleteItemUD(int sid, const char16_t *section, const char16_t *w
 	int sect;
 	CHECK(namedSection(call, *d, section ? &name : nullptr, false, sect));
 	std::vector<Item> empty, &items = sect < 0 ? empty : d->sects[sect].items;
+	if (!word)
+		return fail(API_PARAMETER_ERR, call, "no word");
 	auto it = std::find_if(items.begin(), items.end(), [&](const Item &i) { return i.word == word && i.attr == attr; });
 	if (it == items.end())
 		return fail(SPL_NOTFOUND_ERR, call, "no item '" + utf8(word) + "' with attributes " + std::to_string(attr));

@@ -14,6 +14,8 @@
 #include <cmath>
 #include <cstdlib>
 #include <cstring>
+#include <cerrno>
+#include <unistd.h>
 #include <filesystem>
 #include <map>
 #include <mutex>
@@ -230,6 +232,8 @@ KAPI RECERR kRecScanInit(void *, const char *pScanIni, int32_t iniLoc, const cha
 		return fail(API_PARAMETER_ERR, call, "no SCAN_INI " + std::to_string(iniLoc));
 	if (iniLoc == 1 && (!pScanIni || !*pScanIni))
 		return fail(API_PARAMETER_ERR, call, "SCAN_INI_FILE without a file name");
+	if (iniLoc == 1 && access(pScanIni, R_OK) != 0)
+		return fail(API_PARAMETER_ERR, call, std::string("cannot read the set-up file '") + pScanIni + "'", errno);
 	if (folder().empty())
 		return noCard(call);
 	LOCK;
@@ -503,12 +507,14 @@ KAPI RECERR kRecGetScanStandardPaperSize(int32_t paper, SIZE *size)
 // Scans the sheets into the image file pImgFile (replaced), a page at a time. From the ADF every
 // sheet is fed, and the callback, asked after each sheet with bMore telling whether sheets are
 // left, stops it by answering 0; on the flatbed one sheet is scanned, and the next one only when
-// the callback answers non-zero. The progress monitor is told the share of sheets done and stops
-// it too. With ScanParamSource the values of kRecSetScanParamsBySettings apply first. A sheet that
-// cannot be read fails the scan, or is skipped with ScanErrorMode.
+// the callback answers non-zero. The progress monitor is told the share of sheets done and may
+// stop it (RSD_STOPPED_ERR). With ScanParamSource the values of kRecSetScanParamsBySettings apply
+// first. A sheet that cannot be read fails the scan, or is skipped with ScanErrorMode (when every
+// sheet is skipped, the first one's error comes back).
 KAPI RECERR kRecScanPages(int sid, const char16_t *pImgFile, int32_t format, ONETOUCH_CB cb, void *ctx)
 {
 	const char16_t *handed = nullptr;	// a file name the callback may hand over; scanning has no use for it
+	RECERR firstErr = REC_OK;	// of the sheets skipped in the ignore-errors mode
 	const char *call = "kRecScanPages";
 	Scan v;
 	std::string dir;
@@ -561,10 +567,12 @@ KAPI RECERR kRecScanPages(int sid, const char16_t *pImgFile, int32_t format, ONE
 		}
 		if (rc != REC_OK && !v.ignoreErrors)
 			return rc;
+		if (rc != REC_OK && firstErr == REC_OK)
+			firstErr = rc;
 		if (!progress(sid, (int)((i + 1) * 100 / list.size())))
-			break;
+			return fail(RSD_STOPPED_ERR, call, "the progress monitor stopped the scan");
 		if (rc == REC_OK && !(cb ? cb(adf && i + 1 < list.size(), ctx, &handed) != 0 : adf))
 			break;
 	}
-	return REC_OK;
+	return done ? REC_OK : firstErr;	// with every sheet skipped, the first sheet's error
 }
