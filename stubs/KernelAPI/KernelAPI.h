@@ -131,6 +131,11 @@ void diagReset(int sid);
 // Bar codes and hand-print (settings.cpp, used by barcodes.cpp): reads or writes the count ints
 // of a setting's value in collection sid; records the failure under call.
 RECERR settingInts(int sid, const char *name, int *v, int count, bool set, const char *call);
+// Whether sid names a settings collection in use; an int or string value of collection sid
+// (0 or "" for an unknown setting), for the areas of the stand-in (settings.cpp).
+bool sidValid(int sid);
+int settingInt(int sid, const char *name);
+std::string settingString(int sid, const char *name);
 
 // Languages, code pages and dictionaries (languages.cpp); the setting accessors are in settings.cpp.
 #include <vector>
@@ -247,6 +252,7 @@ RECERR imgFilePage(const std::vector<uint8_t> &data, int n, const char *call, Pi
 RECERR imgEncode(Pix *pix, int format, const std::vector<uint8_t> *append, const char *call, std::vector<uint8_t> &out);
 int imfToIff(int format);	// Leptonica's IFF_ value of an IMF_FORMAT, -1 for none
 int iffToImf(int iff);	// IMF_FORMAT of a Leptonica IFF_ value, -1 for none
+KAPI RECERR kRecTransformCoordinates(void *hPage, int iiDst, int iiSrc, int n, POINT *pts);
 
 // ---- Zones (zones.cpp) ----
 #define ZONE_INDEX_ERR MAKE_ERR(MID_OCR, 0x41)	// no zone (or OCR zone) with that number on the page

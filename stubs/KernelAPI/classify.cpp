@@ -30,7 +30,6 @@
 #include <wctype.h>
 #include "KernelAPI.h"
 
-bool sidValid(int sid);
 extern "C" RECERR kRecFreeImg(void *hPage);
 
 namespace {

@@ -17,8 +17,6 @@
 #define STANDIN_MINOR 0
 
 RECERR lastFailure(int &ext, std::string &call, std::string &what);
-std::string settingString(int sid, const char *name);
-bool sidValid(int sid);
 
 namespace {
 

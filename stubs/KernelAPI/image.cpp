@@ -243,6 +243,8 @@ RECERR pagePix(int sid, Page *page, int ii, const char *call, Pix *&pix)
 {
 	if (ii < 0 || ii >= II_COUNT)
 		return fail(API_PARAMETER_ERR, call, "no image index " + std::to_string(ii));
+	if (!sidValid(sid))
+		return fail(API_PARAMETER_ERR, call, "no settings collection " + std::to_string(sid));
 	Pix *cur = page->img[II_CURRENT], *made = nullptr;
 	if (ii == II_BW) {
 		int threshold;

@@ -33,9 +33,6 @@
 #include <leptonica/allheaders.h>
 #include "KernelAPI.h"
 
-KAPI RECERR kRecTransformCoordinates(void *hPage, int iiDst, int iiSrc, int n, POINT *pts);
-bool sidValid(int sid);
-int settingInt(int sid, const char *name);
 
 static RECERR checkSid(int sid, const char *call)
 {

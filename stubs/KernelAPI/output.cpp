@@ -20,14 +20,11 @@
 #include <leptonica/allheaders.h>
 #include "KernelAPI.h"
 
-bool sidValid(int sid);
-int settingInt(int sid, const char *name);
 KAPI int kRecCreateSettingsCollection(int sid);
 KAPI RECERR kRecDeleteSettingsCollection(int sid);
 KAPI RECERR kRecSettingLoad(int sid, const char16_t *file);
 KAPI RECERR kRecGetStatistics(int32_t sid, STATISTIC *stat);
 KAPI RECERR kRecFreeImg(void *hPage);
-KAPI RECERR kRecTransformCoordinates(void *hPage, int iiDst, int iiSrc, int n, POINT *pts);
 
 #define CHECK(x) do { RECERR rc_ = (x); if (rc_ != REC_OK) return rc_; } while (0)
 

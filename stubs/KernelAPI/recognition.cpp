@@ -57,9 +57,6 @@
 
 using namespace tesseract;	// the C API's enums (RIL_…, PSM_…) are declared in it under C++
 
-KAPI RECERR kRecTransformCoordinates(void *hPage, int iiDst, int iiSrc, int n, POINT *pts);
-bool sidValid(int sid);
-int settingInt(int sid, const char *name);
 
 #define CHECK(x) do { RECERR rc_ = (x); if (rc_ != REC_OK) return rc_; } while (0)
 

@@ -23,8 +23,6 @@
 #include <leptonica/allheaders.h>
 #include "KernelAPI.h"
 
-bool sidValid(int sid);
-int settingInt(int sid, const char *name);
 
 namespace {
 

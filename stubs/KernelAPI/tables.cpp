@@ -21,8 +21,6 @@
 #include <leptonica/allheaders.h>
 #include "KernelAPI.h"
 
-KAPI RECERR kRecTransformCoordinates(void *hPage, int iiDst, int iiSrc, int n, POINT *pts);
-bool sidValid(int sid);
 
 namespace {
 

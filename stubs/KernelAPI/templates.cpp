@@ -41,7 +41,6 @@
 #include "KernelAPI.h"
 
 KAPI RECERR kRecSettingLoad(int sid, const char16_t *file);
-bool sidValid(int sid);
 
 namespace {
 

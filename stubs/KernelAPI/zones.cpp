@@ -23,9 +23,7 @@
 #include <leptonica/allheaders.h>
 #include "KernelAPI.h"
 
-KAPI RECERR kRecTransformCoordinates(void *hPage, int iiDst, int iiSrc, int n, POINT *pts);
 KAPI RECERR kRecGetBarTypes(int sid, int *ena);
-bool sidValid(int sid);
 
 enum { NBAR = 41 };
 
