@@ -131,11 +131,10 @@ void diagReset(int sid);
 // Bar codes and hand-print (settings.cpp, used by barcodes.cpp): reads or writes the count ints
 // of a setting's value in collection sid; records the failure under call.
 RECERR settingInts(int sid, const char *name, int *v, int count, bool set, const char *call);
-// Whether sid names a settings collection in use; an int or string value of collection sid
-// (0 or "" for an unknown setting), for the areas of the stand-in (settings.cpp).
+// Whether sid names a settings collection in use; an int value of collection sid (0 for an
+// unknown setting), for the areas of the stand-in (settings.cpp).
 bool sidValid(int sid);
 int settingInt(int sid, const char *name);
-std::string settingString(int sid, const char *name);
 
 // Languages, code pages and dictionaries (languages.cpp); the setting accessors are in settings.cpp.
 #include <vector>

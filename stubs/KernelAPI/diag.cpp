@@ -159,7 +159,8 @@ KAPI RECERR kRecGetSerialNumber(char *sn, int32_t size)
 // The UI language is the Global.UILanguage setting of collection 0.
 KAPI RECERR kRecGetUILang(char *lang, int32_t size)
 {
-	std::string v = settingString(0, "Global.UILanguage");
+	std::string v;
+	settingString(0, "Global.UILanguage", v);
 	if (!lang || size <= (int32_t)v.size())
 		return fail(API_PARAMETER_ERR, "kRecGetUILang", "a buffer of " + std::to_string(size) +
 			" characters cannot hold the UI language '" + v + "'");

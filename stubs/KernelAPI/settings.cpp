@@ -246,17 +246,6 @@ int settingInt(int sid, const char *name)
 	return n->vals[sid].i[0];
 }
 
-// Reads a string value of a setting for the other areas of the stand-in ("" when it has none).
-std::string settingString(int sid, const char *name)
-{
-	LOCK;
-	build();
-	Node *n = find(root, name, false);
-	if (!n || sid < 0 || sid >= MAXSID)
-		return "";
-	return n->vals[sid].s;
-}
-
 // Whether sid names a settings collection in use.
 bool sidValid(int sid)
 {
