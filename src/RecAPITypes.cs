@@ -353,7 +353,7 @@ namespace Normenex.JalveRix.CSDK
         public _ZONE(ZONE z)
         {
             rectBBox = z.rectBBox; type = z.type; fm = z.fm; rm = z.rm; filter = z.filter;
-            chk_control = z.chk_control; chk_fn = z.chk_fn == null ? null : new CHECKWORD_CB.CallBackDelegate(z.chk_fn.CallBack);
+            chk_control = z.chk_control; chk_fn = z.chk_fn == null ? null : z.chk_fn.Delegate;
             chk_sect = z.chk_sect; userdata = z.userdata;
         }
     }
@@ -721,6 +721,11 @@ namespace Normenex.JalveRix.CSDK
 
         [SecuritySafeCritical]
         public abstract int CheckWordCallBack(ref string word, int userdata);
+
+        private CallBackDelegate callBack;
+
+        /// <summary>The one delegate of this checker that the engine gets, so the one kept alive.</summary>
+        internal CallBackDelegate Delegate { get { return callBack ?? (callBack = CallBack); } }
 
         [SecuritySafeCritical]
         internal int CallBack(IntPtr word, int size, int userdata)

@@ -53,6 +53,11 @@ namespace Normenex.JalveRix.CSDK.Tests
             zone.chk_fn = check;
             zone.userdata = 7;
             Assert.Equal(RECERR.REC_OK, RecAPI.kRecInsertZone(page, IMAGEINDEX.II_CURRENT, zone, 0));
+            // Edited as users do, then a collection: the callback the engine holds must live on.
+            Assert.Equal(RECERR.REC_OK, RecAPI.kRecGetZoneInfo(page, IMAGEINDEX.II_CURRENT, out zone, 0));
+            Assert.Equal(RECERR.REC_OK, RecAPI.kRecUpdateZone(page, IMAGEINDEX.II_CURRENT, zone, 0));
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Assert.Equal(RECERR.REC_OK, RecAPI.kRecRecognize(0, page));
             return page;
         }
