@@ -261,6 +261,8 @@ KAPI RECERR kRecTransformCoordinates(void *hPage, int iiDst, int iiSrc, int n, P
 // Makes z an anchor: it keeps the content of its bounding box in pix (coordinates of pix) as
 // black and white, the reference that kRecGetAnchorDrift looks for on the page.
 void zoneAnchor(Zone &z, Pix *pix);
+// The bounding box of a zone's rectangles (empty for none).
+RECT bbox(const std::vector<RECT> &rs);
 // r of image from as a rectangle of image to; both are checked image indices.
 RECT mapRect(Page *page, int from, int to, const RECT &r);
 

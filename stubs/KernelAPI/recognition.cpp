@@ -323,9 +323,9 @@ void finishWords(Run &r, size_t from, const ZONE *z)
 	}
 }
 
-void readMark(Run &r, const ZONE &z, int zone)
+void readMark(Run &r, const Zone &z, int zone)
 {
-	const RECT &b = z.rectBBox;
+	const RECT b = bbox(z.rects);
 	int w = b.right - b.left, h = b.bottom - b.top;
 	BOX *box = boxCreate(b.left + w / 5, b.top + h / 5, std::max(1, w * 3 / 5), std::max(1, h * 3 / 5));
 	Pix *mid = pixClipRectangle(r.bw, box, nullptr);
@@ -338,7 +338,7 @@ void readMark(Run &r, const ZONE &z, int zone)
 	int sense = settingInt(r.sid, "Kernel.Ocr.OMR.Sense");
 	double t = threshold[sense >= 0 && sense <= 2 ? sense : 1];
 	LETTER L{};
-	L.rect = b, L.zone = zone, L.info = z.rm << 5 | z.fm << 10;
+	L.rect = b, L.zone = zone, L.info = z.zone.rm << 5 | z.zone.fm << 10;
 	L.code = share > t ? '1' : '0';
 	L.err = (uint16_t)std::max(0, 100 - (int)(std::fabs(share - t) * 400));
 	L.makeup = LM_WORDEND | LM_LINEEND;
@@ -497,7 +497,7 @@ RECERR recognizeParts(Run &r)
 		if (z.zone.rm == RM_BAR)
 			return fail(OCR_MODULE_ERR, r.call, "zone " + std::to_string(r.part) + ": no bar-code reader");
 		if (z.zone.rm == RM_OMR)
-			readMark(r, z.zone, r.part);
+			readMark(r, z, r.part);
 		else
 			for (const RECT &rc : z.zone.type == WT_TABLE ? tableAreas(z, r.pix) : z.rects)
 				CHECK(readText(r, &rc, r.part, z.zone, false));
@@ -602,7 +602,7 @@ KAPI RECERR kRecDetectFillingMethod(int sid, void *hPage, void *param)
 	TessBaseAPISetVariable(r.api, "tessedit_char_whitelist", "");
 	TessBaseAPISetPageSegMode(r.api, PSM_SINGLE_BLOCK);
 	for (Zone &z : page->zones) {
-		RECT b = z.zone.rectBBox;
+		RECT b = bbox(z.rects);
 		int w = b.right - b.left, h = b.bottom - b.top;
 		if (z.zone.fm != FM_DEFAULT || w <= 0 || h <= 0)
 			continue;

@@ -29,7 +29,7 @@ enum { NBAR = 41 };
 
 static bool empty(const RECT &r) { return r.right <= r.left || r.bottom <= r.top; }
 
-static RECT bbox(const std::vector<RECT> &rs)
+RECT bbox(const std::vector<RECT> &rs)
 {
 	RECT b = rs.empty() ? RECT{} : rs[0];
 	for (const RECT &r : rs)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Text;
 using Xunit;
@@ -108,6 +109,33 @@ namespace Normenex.JalveRix.CSDK.Tests
             IntPtr page = ZonedPage(null);
             Assert.Equal(Lines[1], ZoneText(page, 0));
             Assert.All(Letters(page), l => { Assert.Equal(0, l.zone); Assert.InRange(l.rect.top, 165, 245); });
+            RecAPI.kRecFreeImg(page);
+        }
+
+        [Fact]
+        public void ZonesMovedOntoTextAndAMarkAreDetectedAndReadThere()
+        {
+            Bitmap bmp = TestImages.Text("Total 17");
+            using (Graphics g = Graphics.FromImage(bmp))
+                g.FillRectangle(Brushes.Black, 700, 70, 30, 30);
+            IntPtr page = TestImages.Load(bmp);
+            RECT[] moves = { new RECT { left = 40, top = 60, right = 400, bottom = 130 }, new RECT { left = 695, top = 65, right = 735, bottom = 105 } };
+            for (int k = 0; k < 2; k++)
+            {
+                ZONE zone = new ZONE();
+                RecAPI.kRecInitZone(zone);
+                zone.rectBBox = new RECT { left = 900, top = 160, right = 940, bottom = 200 };
+                if (k == 1)
+                    zone.rm = RECOGNITIONMODULE.RM_OMR;
+                Assert.Equal(RECERR.REC_OK, RecAPI.kRecInsertZone(page, IMAGEINDEX.II_CURRENT, zone, k));
+                Assert.Equal(RECERR.REC_OK, RecAPI.kRecSetZoneLayout(page, IMAGEINDEX.II_CURRENT, new[] { moves[k] }, k));
+            }
+            Assert.Equal(RECERR.REC_OK, RecAPI.kRecDetectFillingMethod(0, page));
+            ZONE text;
+            Assert.Equal(RECERR.REC_OK, RecAPI.kRecGetZoneInfo(page, IMAGEINDEX.II_CURRENT, out text, 0));
+            Assert.Equal(FILLINGMETHOD.FM_OMNIFONT, text.fm);
+            Assert.Equal(RECERR.REC_OK, RecAPI.kRecRecognize(0, page));
+            Assert.Equal(new[] { "Total 17", "1" }, new[] { ZoneText(page, 0), ZoneText(page, 1) });
             RecAPI.kRecFreeImg(page);
         }
 
