@@ -644,15 +644,17 @@ KAPI RECERR kRecSettingGetSizeOfArray(void *h, int *size)
 	return REC_OK;
 }
 
-static RECERR arrayNode(int sid, void *h, bool dbl, int index, const char *call, Node *&n)
+// The array setting h, checked for collection *sid (null: the defaults) and element *index (null:
+// the whole array).
+static RECERR arrayNode(const int *sid, void *h, bool dbl, const int *index, const char *call, Node *&n)
 {
 	CHECK(node(h, call, n));
-	if (sid >= 0)
-		CHECK(sidOk(sid, call));
+	if (sid)
+		CHECK(sidOk(*sid, call));
 	if (dbl ? n->type != STS_ARRAY_DOUBLE : !isIntArray(n->type))
 		return typeErr(n, call);
-	if (index != -1 && (index < 0 || index >= n->size))
-		return fail(STSMN_INDEX_ERR, call, "index " + std::to_string(index) + " is outside '" + n->fullName + "'");
+	if (index && (*index < 0 || *index >= n->size))
+		return fail(STSMN_INDEX_ERR, call, "index " + std::to_string(*index) + " is outside '" + n->fullName + "'");
 	return REC_OK;
 }
 
@@ -660,7 +662,7 @@ KAPI RECERR kRecSettingSetIntArray(int sid, void *h, const int *v)
 {
 	LOCK;
 	Node *n;
-	CHECK(arrayNode(sid, h, false, -1, "kRecSettingSetIntArray", n));
+	CHECK(arrayNode(&sid, h, false, nullptr, "kRecSettingSetIntArray", n));
 	CHECK(writable(n, v, n->size, "kRecSettingSetIntArray"));
 	n->vals[sid].i.assign(v, v + n->size);
 	return REC_OK;
@@ -670,7 +672,7 @@ KAPI RECERR kRecSettingGetIntArray(int sid, void *h, const int **v)
 {
 	LOCK;
 	Node *n;
-	CHECK(arrayNode(sid, h, false, -1, "kRecSettingGetIntArray", n));
+	CHECK(arrayNode(&sid, h, false, nullptr, "kRecSettingGetIntArray", n));
 	static thread_local std::vector<int> copy;
 	copy = n->vals[sid].i;
 	*v = copy.data();
@@ -681,7 +683,7 @@ KAPI RECERR kRecSettingGetIntArrayDefault(void *h, const int **v)
 {
 	LOCK;
 	Node *n;
-	CHECK(arrayNode(-1, h, false, -1, "kRecSettingGetIntArrayDefault", n));
+	CHECK(arrayNode(nullptr, h, false, nullptr, "kRecSettingGetIntArrayDefault", n));
 	*v = n->def.i.data();
 	return REC_OK;
 }
@@ -690,7 +692,7 @@ KAPI RECERR kRecSettingSetIntArrayAt(int sid, void *h, int index, int v)
 {
 	LOCK;
 	Node *n;
-	CHECK(arrayNode(sid, h, false, index, "kRecSettingSetIntArrayAt", n));
+	CHECK(arrayNode(&sid, h, false, &index, "kRecSettingSetIntArrayAt", n));
 	CHECK(writable(n, &v, 1, "kRecSettingSetIntArrayAt"));
 	n->vals[sid].i[index] = v;
 	return REC_OK;
@@ -700,7 +702,7 @@ KAPI RECERR kRecSettingGetIntArrayAt(int sid, void *h, int index, int *v)
 {
 	LOCK;
 	Node *n;
-	CHECK(arrayNode(sid, h, false, index, "kRecSettingGetIntArrayAt", n));
+	CHECK(arrayNode(&sid, h, false, &index, "kRecSettingGetIntArrayAt", n));
 	*v = n->vals[sid].i[index];
 	return REC_OK;
 }
@@ -709,7 +711,7 @@ KAPI RECERR kRecSettingGetIntArrayDefaultAt(void *h, int index, int *v)
 {
 	LOCK;
 	Node *n;
-	CHECK(arrayNode(-1, h, false, index, "kRecSettingGetIntArrayDefaultAt", n));
+	CHECK(arrayNode(nullptr, h, false, &index, "kRecSettingGetIntArrayDefaultAt", n));
 	*v = n->def.i[index];
 	return REC_OK;
 }
@@ -718,7 +720,7 @@ KAPI RECERR kRecSettingSetDoubleArray(int sid, void *h, const double *v)
 {
 	LOCK;
 	Node *n;
-	CHECK(arrayNode(sid, h, true, -1, "kRecSettingSetDoubleArray", n));
+	CHECK(arrayNode(&sid, h, true, nullptr, "kRecSettingSetDoubleArray", n));
 	CHECK(writable(n, nullptr, 0, "kRecSettingSetDoubleArray"));
 	n->vals[sid].d.assign(v, v + n->size);
 	return REC_OK;
@@ -728,7 +730,7 @@ KAPI RECERR kRecSettingGetDoubleArray(int sid, void *h, const double **v)
 {
 	LOCK;
 	Node *n;
-	CHECK(arrayNode(sid, h, true, -1, "kRecSettingGetDoubleArray", n));
+	CHECK(arrayNode(&sid, h, true, nullptr, "kRecSettingGetDoubleArray", n));
 	static thread_local std::vector<double> copy;
 	copy = n->vals[sid].d;
 	*v = copy.data();
@@ -739,7 +741,7 @@ KAPI RECERR kRecSettingGetDoubleArrayDefault(void *h, const double **v)
 {
 	LOCK;
 	Node *n;
-	CHECK(arrayNode(-1, h, true, -1, "kRecSettingGetDoubleArrayDefault", n));
+	CHECK(arrayNode(nullptr, h, true, nullptr, "kRecSettingGetDoubleArrayDefault", n));
 	*v = n->def.d.data();
 	return REC_OK;
 }
@@ -748,7 +750,7 @@ KAPI RECERR kRecSettingSetDoubleArrayAt(int sid, void *h, int index, double v)
 {
 	LOCK;
 	Node *n;
-	CHECK(arrayNode(sid, h, true, index, "kRecSettingSetDoubleArrayAt", n));
+	CHECK(arrayNode(&sid, h, true, &index, "kRecSettingSetDoubleArrayAt", n));
 	CHECK(writable(n, nullptr, 0, "kRecSettingSetDoubleArrayAt"));
 	n->vals[sid].d[index] = v;
 	return REC_OK;
@@ -758,7 +760,7 @@ KAPI RECERR kRecSettingGetDoubleArrayAt(int sid, void *h, int index, double *v)
 {
 	LOCK;
 	Node *n;
-	CHECK(arrayNode(sid, h, true, index, "kRecSettingGetDoubleArrayAt", n));
+	CHECK(arrayNode(&sid, h, true, &index, "kRecSettingGetDoubleArrayAt", n));
 	*v = n->vals[sid].d[index];
 	return REC_OK;
 }
@@ -767,7 +769,7 @@ KAPI RECERR kRecSettingGetDoubleArrayDefaultAt(void *h, int index, double *v)
 {
 	LOCK;
 	Node *n;
-	CHECK(arrayNode(-1, h, true, index, "kRecSettingGetDoubleArrayDefaultAt", n));
+	CHECK(arrayNode(nullptr, h, true, &index, "kRecSettingGetDoubleArrayDefaultAt", n));
 	*v = n->def.d[index];
 	return REC_OK;
 }
@@ -777,7 +779,7 @@ KAPI RECERR kRecSettingSetArrayToDefaultAt(int sid, void *h, int index)
 	LOCK;
 	Node *n;
 	CHECK(node(h, "kRecSettingSetArrayToDefaultAt", n));
-	CHECK(arrayNode(sid, h, n->type == STS_ARRAY_DOUBLE, index, "kRecSettingSetArrayToDefaultAt", n));
+	CHECK(arrayNode(&sid, h, n->type == STS_ARRAY_DOUBLE, &index, "kRecSettingSetArrayToDefaultAt", n));
 	if (n->type == STS_ARRAY_DOUBLE)
 		n->vals[sid].d[index] = n->def.d[index];
 	else

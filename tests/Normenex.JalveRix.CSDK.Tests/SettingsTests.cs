@@ -200,6 +200,12 @@ namespace Normenex.JalveRix.CSDK.Tests
             Assert.Equal(RECERR.STSMN_HANDLE_ERR, badHandle.rc);
             SettingException badIndex = Assert.Throws<SettingException>(() => s.SetArrayElementToDefault("Kernel.Languages", 127));
             Assert.Equal(RECERR.STSMN_INDEX_ERR, badIndex.rc);
+            Assert.Equal(RECERR.STSMN_INDEX_ERR, Assert.Throws<SettingException>(() => s.SetSetElement("Kernel.Languages", -1, true)).rc);
+            Assert.Equal(RECERR.STSMN_INDEX_ERR, Assert.Throws<SettingException>(() => Settings.Default["Kernel.Languages", -1]).rc);
+            Settings none = Settings.Assign(-1);
+            GC.SuppressFinalize(none);
+            Assert.Equal(RECERR.API_PARAMETER_ERR, Assert.Throws<SettingException>(() => none.SetSetElement("Kernel.Languages", (int)LANGUAGES.LANG_ENG, false)).rc);
+            Assert.True((bool)Settings.Default["Kernel.Languages", (int)LANGUAGES.LANG_ENG]);
             SettingException badFile = Assert.Throws<SettingException>(() => s.Load("/nonexistent/settings.txt"));
             Assert.Equal(RECERR.STSMN_FILE_ERR, badFile.rc);
 
