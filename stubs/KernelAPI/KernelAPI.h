@@ -194,7 +194,9 @@ struct Zone {
 struct FormFind;	// the outcome of kRecFindFormTemplate on a page (templates.cpp)
 struct Page {
 	Pix *img[II_COUNT] = {};
-	int rot = 0;	// quarter turns clockwise from II_ORIGINAL to II_CURRENT, kept by whoever turns it
+	// Maps a point (x, y, 1) of II_ORIGINAL to II_CURRENT (a 3 x 3 projective matrix, row by row);
+	// each transform of II_CURRENT (imgedit.cpp) adds its own.
+	double toCurrent[9] = {1, 0, 0, 0, 1, 0, 0, 0, 1};
 	std::vector<Zone> zones;	// the user zones (kRecInsertZone …)
 	std::vector<Zone> ocrZones;	// the zones recognition worked on (kRecGetOCRZone…)
 	std::vector<LETTER> letters;	// the recognized letters (kRecGetLetters)

@@ -569,24 +569,14 @@ static RECERR mapPoint(int sid, Page *page, int ii, double &x, double &y, bool b
 			x = (int)ox + x * s, y = (int)oy + y * s;
 		else
 			x = (x - (int)ox) / s, y = (y - (int)oy) / s;
-	} else if (ii == II_ORIGINAL) {
-		Pix *o = page->img[II_ORIGINAL];
-		double w = pixGetWidth(o), h = pixGetHeight(o);
-		int q = ((page->rot % 4) + 4) % 4;
-		double rw = q % 2 ? h : w, rh = q % 2 ? w : h;
-		if (back) {
-			x *= rw / cw, y *= rh / ch;
-			for (int k = q - 1; k >= 0; k--) {	// a quarter turn back: (x, y) -> (y, H - 1 - x)
-				double t = x;
-				x = y, y = (k % 2 ? w : h) - 1 - t;
-			}
-		} else {
-			for (int k = 0; k < q; k++) {	// a quarter turn clockwise: (x, y) -> (H - 1 - y, x)
-				double t = y;
-				y = x, x = (k % 2 ? w : h) - 1 - t;
-			}
-			x *= cw / rw, y *= ch / rh;
-		}
+	} else if (ii == II_ORIGINAL) {	// by toCurrent, or back by its inverse (its adjugate)
+		const double *m = page->toCurrent;
+		double adj[9] = {m[4] * m[8] - m[5] * m[7], m[2] * m[7] - m[1] * m[8], m[1] * m[5] - m[2] * m[4],
+			m[5] * m[6] - m[3] * m[8], m[0] * m[8] - m[2] * m[6], m[2] * m[3] - m[0] * m[5],
+			m[3] * m[7] - m[4] * m[6], m[1] * m[6] - m[0] * m[7], m[0] * m[4] - m[1] * m[3]};
+		const double *t = back ? adj : m;
+		double w = t[6] * x + t[7] * y + t[8], nx = (t[0] * x + t[1] * y + t[2]) / w;
+		y = (t[3] * x + t[4] * y + t[5]) / w, x = nx;
 	}
 	return REC_OK;
 }

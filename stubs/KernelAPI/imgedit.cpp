@@ -283,15 +283,25 @@ KAPI RECERR kRecMergeImgArea(int sid, void *hDst, const RECT *rd, void *hSrc, co
 	return REC_OK;
 }
 
-// Replaces II_CURRENT by the image that maps the points ptas of canvas (a white-padded copy)
-// to ptad, cut to w x h at (x, y); projective for four points, else affine (three).
-static RECERR warp(Page *page, Pix *canvas, Pta *ptas, Pta *ptad, bool projective, int x, int y, int w, int h, const char *call)
+// Replaces II_CURRENT by the image that maps the points ptas of canvas (a white-padded copy,
+// with II_CURRENT at (ox, oy)) to ptad, cut to w x h at (x, y); projective for four points, else
+// affine (three). The page's toCurrent takes on how the points of II_CURRENT moved.
+static RECERR warp(Page *page, Pix *canvas, int ox, int oy, Pta *ptas, Pta *ptad, bool projective, int x, int y, int w, int h, const char *call)
 {
 	Pix *out = projective ? pixProjectivePta(canvas, ptad, ptas, L_BRING_IN_WHITE)
 		: pixAffinePta(canvas, ptad, ptas, L_BRING_IN_WHITE);
-	ptaDestroy(&ptas), ptaDestroy(&ptad), pixDestroy(&canvas);
+	Pta *from = ptaTransform(ptas, -ox, -oy, 1, 1), *into = ptaTransform(ptad, -x, -y, 1, 1);
+	l_float32 *c = nullptr;
+	if (out && (projective ? getProjectiveXformCoeffs(from, into, &c) : getAffineXformCoeffs(from, into, &c)))
+		pixDestroy(&out);
+	ptaDestroy(&ptas), ptaDestroy(&ptad), ptaDestroy(&from), ptaDestroy(&into), pixDestroy(&canvas);
 	if (!out)
 		return fail(API_PARAMETER_ERR, call, "the points give no transform");
+	double t[9] = {c[0], c[1], c[2], c[3], c[4], c[5], projective ? c[6] : 0, projective ? c[7] : 0, 1}, m[9];
+	lept_free(c);
+	std::copy(page->toCurrent, page->toCurrent + 9, m);
+	for (int i = 0; i < 9; i++)
+		page->toCurrent[i] = t[i / 3 * 3] * m[i % 3] + t[i / 3 * 3 + 1] * m[3 + i % 3] + t[i / 3 * 3 + 2] * m[6 + i % 3];
 	Pix *&cur = page->img[II_CURRENT], *cut = pixArea(out, RECT{x, y, x + w, y + h}), *fit = fitTo(cut, cur, 128);
 	pixCopyResolution(fit, cur);
 	pixDestroy(&cur), pixDestroy(&out), pixDestroy(&cut);
@@ -330,7 +340,7 @@ KAPI RECERR kRecTransformImgByMatrix(int sid, void *hPage, const SIZE *newsize, 
 		ptaAddPt(ptad, dx + (m[0] * x + m[1] * y + m[2]) / den, dy + (m[3] * x + m[4] * y + m[5]) / den);
 	}
 	Pix *canvas = pixArea(cur, RECT{-ox, -oy, W - ox, H - oy});
-	return warp(page, canvas, ptas, ptad, true, (W - nw) / 2, (H - nh) / 2, nw, nh, call);
+	return warp(page, canvas, ox, oy, ptas, ptad, true, (W - nw) / 2, (H - nh) / 2, nw, nh, call);
 }
 
 // One to four points and where they go: one moves the image, two also turn and scale it
@@ -362,7 +372,7 @@ KAPI RECERR kRecTransformImgByPoints(int sid, void *hPage, const SIZE *newsize, 
 	for (int k = 0; k < std::max(n, 3); k++)
 		ptaAddPt(ptas, p[k][0], p[k][1]), ptaAddPt(ptad, q[k][0], q[k][1]);
 	Pix *canvas = pixArea(cur, RECT{0, 0, std::max(w, nw), std::max(h, nh)});
-	return warp(page, canvas, ptas, ptad, n == 4, 0, 0, nw, nh, call);
+	return warp(page, canvas, 0, 0, ptas, ptad, n == 4, 0, 0, nw, nh, call);
 }
 
 // The lines among the pieces of the opened dark pixels, added to the page and to mask.

@@ -93,11 +93,17 @@ namespace Normenex.JalveRix.CSDK.Tests
             IntPtr page = Block(Brushes.Black);
             Ok(kRecTransformImgByPoints(0, page, new[] { new POINT { x = 0, y = 0 } }, new[] { new POINT { x = 10, y = 5 } }));
             Assert.Equal(new[] { White, Black }, new[] { Pixel(page, 5, 2), Pixel(page, 15, 10) });
+            POINT[] moved = { new POINT { x = 15, y = 10 } };
+            Ok(kRecTransformCoordinates(page, Cur, IMAGEINDEX.II_ORIGINAL, moved));
+            Assert.Equal(new[] { 5, 5 }, new[] { moved[0].x, moved[0].y });
             // Doubled from the centre into a 120x80 image: the block now spans (20,10)-(60,30).
             Ok(kRecTransformImgByMatrix(0, page, new SIZE { cx = 120, cy = 80 }, new double[] { 2, 0, 0, 0, 2, 0, 0, 0 }));
             using (Bitmap bmp = Image(page))
                 Assert.Equal(new[] { 120, Black, Black, White }, new[] { bmp.Width, bmp.GetPixel(22, 12).ToArgb(),
                     bmp.GetPixel(55, 28).ToArgb(), bmp.GetPixel(15, 5).ToArgb() });
+            moved[0] = new POINT { x = 5, y = 5 };
+            Ok(kRecTransformCoordinates(page, IMAGEINDEX.II_ORIGINAL, Cur, moved));
+            Assert.Equal(new[] { 30, 20 }, new[] { moved[0].x, moved[0].y });
             kRecFreeImg(page);
         }
 
