@@ -62,14 +62,12 @@ std::string pageText(Page *page, int fmt, int n, int ii)
 		bool lineEnd = k + 1 == ls.size() || ls[k].makeup & LM_LINEEND || ls[k + 1].zone != ls[k].zone;
 		if (!lineEnd && !(ls[k].makeup & LM_WORDEND))
 			continue;
-		POINT p[2] = {{b.left, b.top}, {b.right, b.bottom}};
-		kRecTransformCoordinates(page, II_CURRENT, ii, 2, p);
+		RECT m = mapRect(page, II_CURRENT, ii, b);
 		std::string q;
 		for (char c : utf8(word.c_str()))
 			q += c == '"' ? std::string("\"\"") : std::string(1, c);
-		out += std::to_string(n) + ',' + std::to_string(line) + ',' + std::to_string(std::min(p[0].x, p[1].x)) + ','
-			+ std::to_string(std::min(p[0].y, p[1].y)) + ',' + std::to_string(std::max(p[0].x, p[1].x)) + ','
-			+ std::to_string(std::max(p[0].y, p[1].y)) + ",\"" + q + "\"\n";
+		out += std::to_string(n) + ',' + std::to_string(line) + ',' + std::to_string(m.left) + ',' + std::to_string(m.top) + ','
+			+ std::to_string(m.right) + ',' + std::to_string(m.bottom) + ",\"" + q + "\"\n";
 		word.clear();
 		line += lineEnd;
 	}

@@ -530,13 +530,6 @@ template <class S, class C> void handOut(const S &s, C **out, int32_t *count)
 	*count = (int32_t)s.size();
 }
 
-void mapRect(Page *page, int from, int to, RECT &r)
-{
-	POINT p[2] = {{r.left, r.top}, {r.right, r.bottom}};
-	kRecTransformCoordinates(page, from, to, 2, p);
-	r = RECT{std::min(p[0].x, p[1].x), std::min(p[0].y, p[1].y), std::max(p[0].x, p[1].x), std::max(p[0].y, p[1].y)};
-}
-
 } // namespace
 
 RECERR recognizePage(int sid, Page *page, const char *call)
@@ -644,7 +637,7 @@ KAPI RECERR kRecGetLetters(void *hPage, int ii, LETTER **out, int32_t *count)
 	*out = (LETTER *)malloc(std::max<size_t>(1, page->letters.size()) * sizeof(LETTER));
 	for (size_t k = 0; k < page->letters.size(); k++) {
 		(*out)[k] = page->letters[k];
-		mapRect(page, II_CURRENT, ii, (*out)[k].rect);
+		(*out)[k].rect = mapRect(page, II_CURRENT, ii, (*out)[k].rect);
 	}
 	*count = (int32_t)page->letters.size();
 	return REC_OK;
@@ -669,7 +662,7 @@ KAPI RECERR kRecSetLetters(int towhere, void *hPage, int ii, const LETTER *in, i
 			p += page->choices[p] + 2;
 		if (l.zone < 0 || l.zone >= (int)page->ocrZones.size() || c < l.cntChoices || (c && p > page->choices.size()))
 			return fail(API_PARAMETER_ERR, call, "letter " + std::to_string(k) + " names no OCR zone or alternatives outside the choice string");
-		mapRect(page, ii, II_CURRENT, l.rect);
+		l.rect = mapRect(page, ii, II_CURRENT, l.rect);
 	}
 	if (towhere == 0)
 		page->letters.clear();
