@@ -212,7 +212,18 @@ RECERR imgEncode(Pix *pix, int format, const std::vector<uint8_t> *append, const
 				out.assign(d, d + n);
 		}
 	} else {
-		ok = !(L_FORMAT_IS_TIFF(iff) ? pixWriteMemTiff(&d, &n, pix, iff) : pixWriteMem(&d, &n, pix, iff));
+		Pix *gif = nullptr;	// giflib takes colour maps of 2, 4, ... 256 entries; one colour gives one
+		if (iff == IFF_GIF) {
+			Pix *mapped = pixGetDepth(pix) == 32 ? pixConvertRGBToColormap(pix, 1) : pixClone(pix);
+			gif = pixConvertTo8(mapped, 1);
+			pixDestroy(&mapped);
+			PIXCMAP *map = pixGetColormap(gif);
+			l_int32 r, g, b;
+			if (map && pixcmapGetCount(map) == 1 && !pixcmapGetColor(map, 0, &r, &g, &b))
+				pixcmapAddColor(map, 255 - r, 255 - g, 255 - b);	// an unused colour
+		}
+		ok = !(L_FORMAT_IS_TIFF(iff) ? pixWriteMemTiff(&d, &n, pix, iff) : pixWriteMem(&d, &n, gif ? gif : pix, iff));
+		pixDestroy(&gif);
 		if (ok)
 			out.assign(d, d + n);
 	}
