@@ -39,6 +39,12 @@ namespace Normenex.JalveRix.CSDK
             // The engine allocates the pixel buffer and returns it in byteArray; it is copied into
             // managed memory here and then released with _kRecFree.
             RECERR ret = _kRecGetImgArea(sid, hPageIn, iiImg, System.IntPtr.Zero, ref pDstSize, pImg, out byteArray);
+            // On failure pBitmap is set to null and no native buffer is read or freed.
+            if (ret != RECERR.REC_OK)
+            {
+                pBitmap = null;
+                return ret;
+            }
 
             // Rows are BytesPerLine apart and may be padded, so the buffer size comes from
             // BytesPerLine, not width times bits per pixel. For example, 101 pixels at 24 bits is
@@ -83,6 +89,12 @@ namespace Normenex.JalveRix.CSDK
             // Only the source rectangle is passed. The zero pointer for the destination size keeps
             // the area's own size and resolution.
             RECERR ret = _kRecGetImgArea(sid, hPageIn, iiImg, ref pSrcRect, System.IntPtr.Zero, pImg, out byteArray);
+            // On failure pBitmap is set to null and no native buffer is read or freed.
+            if (ret != RECERR.REC_OK)
+            {
+                pBitmap = null;
+                return ret;
+            }
 
             // Padded row length times row count, as in the size-only overload.
             int dataSize = (int) (pImg.BytesPerLine * pImg.Size.cy);
@@ -117,6 +129,12 @@ namespace Normenex.JalveRix.CSDK
             // With both pointers zero, the engine returns the whole image at its own size and
             // resolution.
             RECERR ret = _kRecGetImgArea(sid, hPageIn, iiImg, System.IntPtr.Zero, System.IntPtr.Zero, pImg, out byteArray);
+            // On failure pBitmap is set to null and no native buffer is read or freed.
+            if (ret != RECERR.REC_OK)
+            {
+                pBitmap = null;
+                return ret;
+            }
 
             // Padded row length times row count, as in the other byte-array overloads.
             int dataSize = (int)(pImg.BytesPerLine * pImg.Size.cy);
@@ -511,6 +529,12 @@ namespace Normenex.JalveRix.CSDK
             // The engine returns a rotated copy in a buffer it allocates; the page image is left
             // as it is.
             RECERR ret = _kRecRotateImgArea(sid, hPage, iiImg, ref pSrcRect, Rotation, pImg, out byteArray);
+            // On failure ppBitmap is set to null and no native buffer is read or freed.
+            if (ret != RECERR.REC_OK)
+            {
+                ppBitmap = null;
+                return ret;
+            }
 
             // BytesPerLine and Size describe the rotated result, so for a 90 or 270 degree turn
             // they differ from the source area.
@@ -551,6 +575,12 @@ namespace Normenex.JalveRix.CSDK
             IntPtr byteArray;
             // The zero pointer makes the engine rotate the whole image.
             RECERR ret = _kRecRotateImgArea(sid, hPage, iiImg, System.IntPtr.Zero, Rotation, pImg, out byteArray);
+            // On failure ppBitmap is set to null and no native buffer is read or freed.
+            if (ret != RECERR.REC_OK)
+            {
+                ppBitmap = null;
+                return ret;
+            }
 
             int dataSize = (int)(pImg.BytesPerLine * pImg.Size.cy);
 

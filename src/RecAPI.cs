@@ -1544,14 +1544,13 @@ namespace Normenex.JalveRix.CSDK
 				}
 				else
 				{
-					// An 8bpp image counts as plain grayscale, with no palette, only when it has
-					// exactly 256 entries and entry i equals (i, i, i). Any entry that differs
-					// marks it as paletted.
+					// An 8bpp image counts as plain grayscale, with no palette, only when each
+					// entry i of its palette equals (i, i, i). Any entry that differs marks it as
+					// paletted.
 					System.Drawing.Imaging.ColorPalette destinationPalette = pBitmap.Palette;
-					if ((destinationPalette == null) || (destinationPalette.Entries.Length != 256))
+					if ((destinationPalette == null) || (destinationPalette.Entries.Length == 0))
 					{
-						// A missing palette, or one whose size is not 256, is also sent as
-						// non-paletted.
+						// A missing or empty palette is also sent as non-paletted.
 						pImg.IsPalette = false;
 					}
 					else
@@ -1652,6 +1651,12 @@ namespace Normenex.JalveRix.CSDK
 			IntPtr temp;
 
 			RECERR ret = _kRecGetImgArea(sid, hPageIn, iiImg, ref pSrcRect, ref pDstSize, pImg, out temp);
+			// On failure pBitmap is set to null and no native buffer is read or freed.
+			if (ret != RECERR.REC_OK)
+			{
+				pBitmap = null;
+				return ret;
+			}
 
 			// The buffer size is BytesPerLine × height, computed in long before narrowing to int.
 			// For example, 1000 bytes per line × 1500 lines gives 1,500,000 bytes.

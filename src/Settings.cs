@@ -374,16 +374,16 @@ namespace Normenex.JalveRix.CSDK
         private void Dispose(bool disposing)
         {
            // Collection 0 is the one Base wraps, so it is never deleted here. valid is cleared
-           // before the native delete. If the delete fails and throws, the finalizer's later
-           // Dispose(false) then sees valid false and does not delete again. Any other nonzero SID
-           // is deleted, including one wrapped by Assign. Other wrappers of the same SID keep
-           // reporting Valid true afterwards.
+           // before the native delete. If the delete fails, Dispose throws, and the finalizer's
+           // later Dispose(false) then sees valid false and does not delete again. A failed delete
+           // in the finalizer throws nothing. Any other nonzero SID is deleted, including one
+           // wrapped by Assign. Other wrappers of the same SID keep reporting Valid true afterwards.
            if (valid && sessionID != 0)
            {
               valid = false;
     
               RECERR rc = RecAPI.kRecDeleteSettingsCollection(sessionID);
-              if (rc != RECERR.RSD_OK)
+              if (rc != RECERR.RSD_OK && disposing)
                   throw new SettingException(rc);
            }
         }
@@ -993,6 +993,8 @@ namespace Normenex.JalveRix.CSDK
         {
             int numEnums;
             RECERR rc = RecAPI.kRecSettingGetNumberOfEnumElements(settingHandle, out numEnums);
+            if (rc != RECERR.RSD_OK)
+                throw new SettingException(rc);
 
             // A count of 0 gives an empty array. The out arguments write straight into the fields
             // of each struct element in the array.
@@ -3055,16 +3057,18 @@ namespace Normenex.JalveRix.CSDK
         /// <summary>
         /// The null check makes this fill the cache only once. Later calls keep the existing array.
         /// Each name goes through GetStrictSettingHandle, so a name the engine does not know throws
-        /// NoSettingException instead of caching a handle.
+        /// NoSettingException instead of caching a handle; the cache then stays null, so a later
+        /// call looks the names up again.
         /// </summary>
         [SecuritySafeCritical]
         internal static void InitHandles()
         {
             if (handles is null)
             {
-                handles = new IntPtr[settingNames.Length];
+                IntPtr[] filled = new IntPtr[settingNames.Length];
                 for (int i = 0; i < settingNames.Length; i++)
-                    handles[i] = GetStrictSettingHandle(settingNames[i]);
+                    filled[i] = GetStrictSettingHandle(settingNames[i]);
+                handles = filled;
             }
         }
 
@@ -3078,9 +3082,10 @@ namespace Normenex.JalveRix.CSDK
         {
             if (handlesPlus is null)
             {
-                handlesPlus = new IntPtr[settingNamesPlus.Length];
+                IntPtr[] filled = new IntPtr[settingNamesPlus.Length];
                 for (int i = 0; i < settingNamesPlus.Length; i++)
-                    handlesPlus[i] = GetStrictSettingHandle(settingNamesPlus[i]);
+                    filled[i] = GetStrictSettingHandle(settingNamesPlus[i]);
+                handlesPlus = filled;
             }
         }
 

@@ -101,6 +101,9 @@ namespace Normenex.JalveRix.CSDK.Tests
             Ok(kRecGetImgArea(0, page, Cur, r, out info, out bytes));
             Assert.Equal(152, (int)info.BytesPerLine);
             Assert.Equal(new byte[] { 255, 255, 255, 0, 0, 255 }, bytes.Take(3).Concat(bytes.Skip(5 * 152 + 5 * 3).Take(3)));
+            RECT outside = new RECT { left = 200, top = 5, right = 300, bottom = 45 };
+            Assert.Equal(RECERR.IMG_RECT_ERR, kRecGetImgArea(0, page, Cur, outside, new SIZE { cx = 10, cy = 10 }, out info, out bytes));
+            Assert.Null(bytes);
 
             Ok(kRecGetImgAreaEx(0, page, Cur, new SIZE { cx = 50, cy = 40 }, IMG_STRETCHMODE.STRETCH_DELETE,
                 IMG_LINEORDER.BOTTOM_UP, IMG_RGBORDER.COLOR_RGB, true, IMG_PADDING.PAD_BYTEBOUNDARY, out info, out bytes));
