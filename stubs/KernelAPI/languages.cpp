@@ -1,4 +1,4 @@
-// Languages, code pages and dictionaries of the stand-in (job 9).
+// Languages, code pages and dictionaries of the stand-in.
 // - Languages: a table of the LANGUAGES values the stand-in knows, with English names (they do
 //   not follow Global.UILanguage), ISO 639-1 and 639-2 codes and the letters each one writes.
 //   The enabled ones are the Kernel.Languages set of the collection (SID).

@@ -1,4 +1,4 @@
-// stubs/KernelAPI: output documents (job 8). The recognized text of pages goes to a document
+// stubs/KernelAPI: output documents. The recognized text of pages goes to a document
 // file, UTF-8, in the format that Kernel.DTXT.DirectTxtFormat names:
 // - DTXT_TXTS, plain text: each page's lines in reading order (lettersText of recognition.cpp),
 //   each ending with '\n'; a form feed '\f' between pages.

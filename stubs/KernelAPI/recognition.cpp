@@ -1,4 +1,4 @@
-// stubs/KernelAPI: recognition and letters (job 6). kRecRecognize hands the page's II_CURRENT
+// stubs/KernelAPI: recognition and letters. kRecRecognize hands the page's II_CURRENT
 // image to Tesseract through its C API, with the models of the enabled Kernel.Languages (Tesseract
 // finds them in TESSDATA_PREFIX or its own default folder): zone by zone when the page has user
 // zones (each becomes the OCR zone of the same number; a table zone is read cell by cell, see

@@ -1,4 +1,4 @@
-// stubs/KernelAPI: tables and cells (job 7). A table is a zone whose ZONE.type is WT_TABLE; it
+// stubs/KernelAPI: tables and cells. A table is a zone whose ZONE.type is WT_TABLE; it
 // holds cells (Zone::cells, II_CURRENT coordinates, in reading order: by top, then by left), each
 // a rectangle with the line drawn round it (CELL_INFO). A table whose cells were never set has one
 // cell, the zone's bounding box, with no line (width 0). Recognition copies the user zones whole
