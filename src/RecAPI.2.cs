@@ -161,7 +161,7 @@ namespace Normenex.JalveRix.CSDK
             // the engine's 256-entry palette for 8 bit, 2 means a generated gray ramp for 8 bit
             // without a palette, 3 means the engine's palette for 4 bit, and 4 means two entries,
             // white then black, for 1 bit.
-            int PalEntries = 0;
+            int PalKind = 0;
             // Palette images may only be 4 or 8 bits per pixel; any other depth is rejected before
             // a bitmap is created.
             if (pImg.IsPalette == true)
@@ -169,12 +169,12 @@ namespace Normenex.JalveRix.CSDK
                 if (pImg.BitsPerPixel == 4)
                 {
                     format = PixelFormat.Format4bppIndexed;
-                    PalEntries = 3;
+                    PalKind = 3;
                 }
                 else if (pImg.BitsPerPixel == 8)
                 {
                     format = PixelFormat.Format8bppIndexed;
-                    PalEntries = 1;
+                    PalKind = 1;
                 }
                 else
                 {
@@ -185,12 +185,12 @@ namespace Normenex.JalveRix.CSDK
             else if (pImg.BitsPerPixel == 1)
             {
                 format = PixelFormat.Format1bppIndexed;
-                PalEntries = 4;
+                PalKind = 4;
             }
             else if (pImg.BitsPerPixel == 8)
             {
                 format = PixelFormat.Format8bppIndexed;
-                PalEntries = 2;
+                PalKind = 2;
             }
             else if (pImg.BitsPerPixel == 24)
                 format = PixelFormat.Format24bppRgb;
@@ -229,12 +229,12 @@ namespace Normenex.JalveRix.CSDK
             // Carries the engine's DPI over to the bitmap.
             bmp.SetResolution(pImg.DPI.cx, pImg.DPI.cy);
 
-            if (PalEntries != 0)
+            if (PalKind != 0)
             {
                 // Bitmap.Palette returns a copy, so entries are edited on this copy and assigned
                 // back at the end.
                 ColorPalette pal = bmp.Palette;
-                if (PalEntries == 1)
+                if (PalKind == 1)
                 {
                     byte[] Pal;
                     // The engine palette is 768 bytes of R,G,B triplets, so entry i starts at byte
@@ -246,7 +246,7 @@ namespace Normenex.JalveRix.CSDK
                         pal.Entries[i] = Color.FromArgb(Pal[i * 3], Pal[i * 3 + 1], Pal[i * 3 + 2]);
                     }
                 }
-                else if (PalEntries == 2)
+                else if (PalKind == 2)
                 {
                     for (int i = 0; i < 256; i++)
                     {
@@ -254,12 +254,12 @@ namespace Normenex.JalveRix.CSDK
                         pal.Entries[i] = Color.FromArgb(i, i, i);
                     }
                 }
-                else if (PalEntries == 3)
+                else if (PalKind == 3)
                 {
                     byte[] Pal;
                     // The engine palette uses the same R,G,B triplet layout as in the 8-bit case.
                     ret = RecAPI.kRecGetImgPalette(sid, hPage, iiImg, out Pal);
-                    for (int i = 0; i < _MAXSECTNAMELEN; i++)
+                    for (int i = 0; i < 16; i++)
                     {
                         pal.Entries[i] = Color.FromArgb(Pal[i * 3], Pal[i * 3 + 1], Pal[i * 3 + 2]);
                     }

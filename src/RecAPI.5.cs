@@ -12,33 +12,30 @@ namespace Normenex.JalveRix.CSDK
     public class RecAPIConstants
     {
         /// <summary>
-        /// Also serves as the 16-bit shift for blue in the colour helpers, so its value packs
-        /// colours as well as bounding section names.
+        /// The size of a section-name buffer, terminating zero included, as a constant for inline buffers.
         /// </summary>
         internal const int _MAXSECTNAMELEN = 16;
         
         public static UInt32 REC_ARGB(int a, int r, int g, int b)
         {
-            // The blue shift reuses _MAXSECTNAMELEN, whose value 16 is the blue byte position, so
-            // changing that constant would move blue. Red sits in the low byte and alpha in the
-            // high byte: REC_ARGB(0xFF, 0x12, 0x34, 0x56) gives 0xFF563412. An alpha above 127
-            // makes the int negative, and the uint cast keeps the bits in the default unchecked
-            // context.
-            return (uint)(r | g << 8 | b << _MAXSECTNAMELEN | a << 24);
+            // Red sits in the low byte and alpha in the high byte: REC_ARGB(0xFF, 0x12, 0x34, 0x56)
+            // gives 0xFF563412. An alpha above 127 makes the int negative, and the uint cast keeps
+            // the bits in the default unchecked context.
+            return (uint)(r | g << 8 | b << 16 | a << 24);
         }
 
         public static UInt32 REC_RGBA(int r, int g, int b, int a)
         {
             // The parameter order differs from REC_ARGB but the packed layout is the same:
             // REC_RGBA(1, 2, 3, 4) and REC_ARGB(4, 1, 2, 3) both give 0x04030201.
-            return (uint)(r | g << 8 | b << _MAXSECTNAMELEN | a << 24);
+            return (uint)(r | g << 8 | b << 16 | a << 24);
         }
 
         public static UInt32 REC_RGB(int r, int g, int b)
         {
             // The top byte is left zero: REC_RGB(255, 255, 255) gives 0x00FFFFFF, equal to
             // REC_WHITE. No input is masked, so a component above 255 spills into the next byte.
-            return (uint)(r | g << 8 | b << _MAXSECTNAMELEN);
+            return (uint)(r | g << 8 | b << 16);
         }
 
         public static byte REC_GetAValue(UInt32 argb)
@@ -66,7 +63,7 @@ namespace Normenex.JalveRix.CSDK
         public static byte REC_GetBValue(UInt32 argb)
         {
             // Inverse of the packing shift: 0xFF563412 gives 0x56.
-            return (byte)(((argb) >> _MAXSECTNAMELEN) & 0xFF);
+            return (byte)(((argb) >> 16) & 0xFF);
         }
 
 

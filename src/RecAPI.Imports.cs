@@ -1321,11 +1321,6 @@ namespace Normenex.JalveRix.CSDK
         /// Capacity, in characters, of the path buffers that the wrappers hand to the engine.
         /// </summary>
         public static readonly System.Int32 REC_MAX_PATH = 260;
-
-        /// <summary>
-        /// The section-name bound of RecAPIConstants, which the palette copy here uses as well.
-        /// </summary>
-        internal const int _MAXSECTNAMELEN = RecAPIConstants._MAXSECTNAMELEN;
 #endregion Constants
 
 #region Memory
