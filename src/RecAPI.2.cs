@@ -1157,16 +1157,16 @@ namespace Normenex.JalveRix.CSDK
         public static RECERR kRecGetOCRZoneLayout(IntPtr hPage, IMAGEINDEX iiImg, out RECT[] ppRects, int nZone)
         {
             int nRects = 0;
-            IntPtr uintpppRects;
+            IntPtr pRects;
             // The engine allocates the rectangle array and reports its count in nRects.
-            RECERR ret =  _kRecGetOCRZoneLayout(hPage, iiImg, out uintpppRects, out nRects, nZone);
+            RECERR ret =  _kRecGetOCRZoneLayout(hPage, iiImg, out pRects, out nRects, nZone);
             // A count of zero gives an empty array.
             ppRects = new RECT[nRects];
             // Copies nRects structures as raw bytes. For example, 3 RECTs of 16 bytes each is 48
             // bytes.
-            MoveMemory(ppRects, uintpppRects, System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)) * nRects);
+            MoveMemory(ppRects, pRects, System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)) * nRects);
             // The engine's array is released once it has been copied.
-            _kRecFree(uintpppRects);
+            _kRecFree(pRects);
             return ret;
         }
 
@@ -1220,12 +1220,12 @@ namespace Normenex.JalveRix.CSDK
         public static RECERR kRecGetZoneLayout(IntPtr hPage, IMAGEINDEX iiImg, out RECT[] ppRects, int nZone)
         {
             int nRects = 0;
-            IntPtr uintpppRects;
+            IntPtr pRects;
             // Same allocation, copy and free sequence as kRecGetOCRZoneLayout.
-            RECERR ret =  _kRecGetZoneLayout(hPage, iiImg, out uintpppRects, out nRects, nZone);
+            RECERR ret =  _kRecGetZoneLayout(hPage, iiImg, out pRects, out nRects, nZone);
             ppRects = new RECT[nRects];
-            MoveMemory(ppRects, uintpppRects, System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)) * nRects);
-            _kRecFree(uintpppRects);
+            MoveMemory(ppRects, pRects, System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)) * nRects);
+            _kRecFree(pRects);
             return ret;
         }
 
@@ -1247,13 +1247,13 @@ namespace Normenex.JalveRix.CSDK
         public static RECERR kRecGetZoneNodeArray(IntPtr hPage, IMAGEINDEX iiImg, out POINT[] ppPoints, int nZone)
         {
             int nPoints = 0;
-            IntPtr uintpppPoints;
+            IntPtr pPoints;
             // The engine allocates the vertex array. POINT structures are copied as bytes,
             // SizeOf(POINT) times nPoints, and the native array is then freed.
-            RECERR ret = _kRecGetZoneNodeArray(hPage, iiImg, out uintpppPoints, out nPoints, nZone);
+            RECERR ret = _kRecGetZoneNodeArray(hPage, iiImg, out pPoints, out nPoints, nZone);
             ppPoints = new POINT[nPoints];
-            MoveMemory(ppPoints, uintpppPoints, System.Runtime.InteropServices.Marshal.SizeOf(typeof(POINT)) * nPoints);
-            _kRecFree(uintpppPoints);
+            MoveMemory(ppPoints, pPoints, System.Runtime.InteropServices.Marshal.SizeOf(typeof(POINT)) * nPoints);
+            _kRecFree(pPoints);
             return ret;
         }
 
@@ -1269,12 +1269,12 @@ namespace Normenex.JalveRix.CSDK
         public static RECERR kRecGetOCRZoneNodeArray(IntPtr hPage, IMAGEINDEX iiImg, out POINT[] ppPoints, int nZone)
         {
             int nPoints = 0;
-            IntPtr uintpppPoints;
+            IntPtr pPoints;
             // Same copy and free sequence as kRecGetZoneNodeArray.
-            RECERR ret = _kRecGetOCRZoneNodeArray(hPage, iiImg, out uintpppPoints, out nPoints, nZone);
+            RECERR ret = _kRecGetOCRZoneNodeArray(hPage, iiImg, out pPoints, out nPoints, nZone);
             ppPoints = new POINT[nPoints];
-            MoveMemory(ppPoints, uintpppPoints, System.Runtime.InteropServices.Marshal.SizeOf(typeof(POINT)) * nPoints);
-            _kRecFree(uintpppPoints);
+            MoveMemory(ppPoints, pPoints, System.Runtime.InteropServices.Marshal.SizeOf(typeof(POINT)) * nPoints);
+            _kRecFree(pPoints);
             return ret;
         }
 
@@ -1290,12 +1290,12 @@ namespace Normenex.JalveRix.CSDK
         /// <returns></returns>
         public static RECERR kRecGetZoneFormFieldName(IntPtr hPage, int nZone, out string ppFormFieldName)
         {
-            IntPtr uintppFormFieldName;
-            RECERR ret =   _kRecGetZoneFormFieldName(hPage, nZone, out uintppFormFieldName);
+            IntPtr pFormFieldName;
+            RECERR ret =   _kRecGetZoneFormFieldName(hPage, nZone, out pFormFieldName);
             // The engine returns a UTF-16 string it allocates. It is copied into a managed string
             // before being freed, and a zero pointer gives null.
-            ppFormFieldName = Marshal.PtrToStringUni(uintppFormFieldName);
-            _kRecFree(uintppFormFieldName);
+            ppFormFieldName = Marshal.PtrToStringUni(pFormFieldName);
+            _kRecFree(pFormFieldName);
             return ret;
         }
 
@@ -1311,11 +1311,11 @@ namespace Normenex.JalveRix.CSDK
         /// <returns></returns>
         public static RECERR kRecGetZoneName(IntPtr hPage, int nZone, out string ppName)
         {
-            IntPtr uintppName;
+            IntPtr pName;
             // Wide-character variant, read as UTF-16, then released.
-            RECERR ret = _kRecGetZoneNameW(hPage, nZone, out uintppName);
-            ppName = Marshal.PtrToStringUni(uintppName);
-            _kRecFree(uintppName);
+            RECERR ret = _kRecGetZoneNameW(hPage, nZone, out pName);
+            ppName = Marshal.PtrToStringUni(pName);
+            _kRecFree(pName);
             return ret;
         }
 
@@ -1332,11 +1332,11 @@ namespace Normenex.JalveRix.CSDK
         /// <returns></returns>
         public static RECERR kRecGetOCRZoneFormFieldName(IntPtr hPage, int nZone, out string ppFormFieldName)
         {
-            IntPtr uintppFormFieldName;
+            IntPtr pFormFieldName;
             // Copied as UTF-16 and then released, as the engine requires kRecFree.
-            RECERR ret = _kRecGetOCRZoneFormFieldName(hPage, nZone, out uintppFormFieldName);
-            ppFormFieldName = Marshal.PtrToStringUni(uintppFormFieldName);
-            _kRecFree(uintppFormFieldName);
+            RECERR ret = _kRecGetOCRZoneFormFieldName(hPage, nZone, out pFormFieldName);
+            ppFormFieldName = Marshal.PtrToStringUni(pFormFieldName);
+            _kRecFree(pFormFieldName);
             return ret;
         }
 
@@ -1353,11 +1353,11 @@ namespace Normenex.JalveRix.CSDK
         /// <returns></returns>
         public static RECERR kRecGetOCRZoneName(IntPtr hPage, int nZone, out string ppName)
         {
-            IntPtr uintppName;
+            IntPtr pName;
             // Copied as UTF-16 and then released, as the engine requires kRecFree.
-            RECERR ret = _kRecGetOCRZoneNameW(hPage, nZone, out uintppName);
-            ppName = Marshal.PtrToStringUni(uintppName);
-            _kRecFree(uintppName);
+            RECERR ret = _kRecGetOCRZoneNameW(hPage, nZone, out pName);
+            ppName = Marshal.PtrToStringUni(pName);
+            _kRecFree(pName);
             return ret;
         }
 
@@ -1548,13 +1548,13 @@ namespace Normenex.JalveRix.CSDK
 
             // Four slots hold the largest anchor mode; the mode says how many of them are valid.
             int[] pAnchors = new int[4];
-            REF_ANCHOR_MODE nAnchors;
-            RECERR ret =  _kRecGetZoneRefAnchors(hPage, nZone, out nAnchors, pAnchors);
+            REF_ANCHOR_MODE anchorMode;
+            RECERR ret =  _kRecGetZoneRefAnchors(hPage, nZone, out anchorMode, pAnchors);
             if (ret != RECERR.REC_OK)
                 return ret;
 
             int lAnchors;
-            switch (nAnchors)
+            switch (anchorMode)
             {
                 case REF_ANCHOR_MODE.REF_ANCHOR_0: lAnchors = 0; break;
                 case REF_ANCHOR_MODE.REF_ANCHOR_1: lAnchors = 1; break;

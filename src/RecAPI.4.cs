@@ -109,7 +109,7 @@ namespace Normenex.JalveRix.CSDK
 		out System.Drawing.Bitmap bmp
 	)
         {
-            IntPtr hImgInfo;
+            IntPtr pBitmap;
             RECERR ret = RECERR.REC_OK;
             // Img is created before the call and passed as an object, so the native side fills
             // this same instance.
@@ -131,7 +131,7 @@ namespace Normenex.JalveRix.CSDK
                     strict,
                     Padding,
                     Img,
-                    out hImgInfo);
+                    out pBitmap);
             }
             else if (hasRect) // !hasSize
             {
@@ -148,7 +148,7 @@ namespace Normenex.JalveRix.CSDK
                     strict,
                     Padding,
                     Img,
-                    out hImgInfo);
+                    out pBitmap);
             }
             else if (hasSize) // (!hasRect)
             {
@@ -165,7 +165,7 @@ namespace Normenex.JalveRix.CSDK
                     strict,
                     Padding,
                     Img,
-                    out hImgInfo);
+                    out pBitmap);
             }
             else // (!hasRect && !hasSize)
             {
@@ -182,11 +182,11 @@ namespace Normenex.JalveRix.CSDK
                     strict,
                     Padding,
                     Img,
-                    out hImgInfo);
+                    out pBitmap);
             }
 
 
-            // On failure bmp is null and hImgInfo is not freed, because no conversion took place.
+            // On failure bmp is null and pBitmap is not freed, because no conversion took place.
             if (ret != RECERR.REC_OK)
             {
                 bmp = null;
@@ -195,9 +195,9 @@ namespace Normenex.JalveRix.CSDK
 
             // The Bitmap is built from the native image data before that data is released. Calling
             // _kRecFree first would leave ConvertImg2Bitmap reading freed memory.
-            ret = ConvertImg2Bitmap(sid, hPageIn, iiImg, Img, hImgInfo, out bmp);
+            ret = ConvertImg2Bitmap(sid, hPageIn, iiImg, Img, pBitmap, out bmp);
             // Frees the native image data once it has been copied, even if the conversion failed.
-            _kRecFree(hImgInfo);
+            _kRecFree(pBitmap);
             return ret;
         }
 
@@ -761,22 +761,21 @@ namespace Normenex.JalveRix.CSDK
             int count = Holes.Length;
             // Unmanaged buffer of Holes.Length RECT structs. With 3 holes and a 16-byte RECT that
             // is 48 bytes. A null Holes throws here, before anything is allocated.
-            IntPtr hH = Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)) * Holes.Length);
+            IntPtr hHoles = Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)) * Holes.Length);
             try
             {
                 // Copies the managed rectangles into the unmanaged block byte for byte. The byte
                 // count must match the allocation above.
-                MoveMemory(hH, Holes, System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)) * Holes.Length);
+                MoveMemory(hHoles, Holes, System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)) * Holes.Length);
                 // Remove only: no ROIs, and 0 and 0xffffffff as the diameter bounds, so the given
                 // hole rectangles are used as they are.
-                RECERR errCode = _kRecRemovePunchHoles(sid, hPage, IntPtr.Zero, 0, ref hH, ref count, PHOLE_FLAGS.PHOLE_REMOVE, 0, 0xffffffff);
-                return errCode;
+                return _kRecRemovePunchHoles(sid, hPage, IntPtr.Zero, 0, ref hHoles, ref count, PHOLE_FLAGS.PHOLE_REMOVE, 0, 0xffffffff);
             }
             finally
             {
                 // The block came from AllocHGlobal, so it is freed with FreeHGlobal and never with
                 // _kRecFree, including when the native call throws.
-                Marshal.FreeHGlobal(hH);
+                Marshal.FreeHGlobal(hHoles);
             }
         }
 
@@ -786,12 +785,12 @@ namespace Normenex.JalveRix.CSDK
             // Starts at zero and no buffer is passed. The engine allocates the hole list and
             // reports its length through count.
             int count = 0;
-            IntPtr hH = IntPtr.Zero;
+            IntPtr hHoles = IntPtr.Zero;
             // ROIs.Length is read directly, so a null ROIs throws before the native call.
-            RECERR errCode = _kRecRemovePunchHoles(sid, hPage, ROIs, ROIs.Length, ref hH, ref count, PHOLE_FLAGS.PHOLE_DETECT, minDiameter, maxDiameter);
+            RECERR errCode = _kRecRemovePunchHoles(sid, hPage, ROIs, ROIs.Length, ref hHoles, ref count, PHOLE_FLAGS.PHOLE_DETECT, minDiameter, maxDiameter);
             // A null buffer or zero holes gives a null array, not an empty one. The error code is
             // returned as it came from the engine.
-            if (hH == IntPtr.Zero || count == 0)
+            if (hHoles == IntPtr.Zero || count == 0)
             {
                 Holes = null;
                 return errCode;
@@ -801,13 +800,13 @@ namespace Normenex.JalveRix.CSDK
                 Holes = new RECT[count];
                 // Copies count RECTs out of the engine buffer. With 4 holes of 16 bytes each that
                 // is 64 bytes.
-                MoveMemory(Holes, hH, count * System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)));
+                MoveMemory(Holes, hHoles, count * System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)));
             }
             finally
             {
                 // The engine allocated the hole list, so it goes back through _kRecFree even if
                 // the copy throws.
-                _kRecFree(hH);
+                _kRecFree(hHoles);
             }
             return errCode;
         }
@@ -815,11 +814,11 @@ namespace Normenex.JalveRix.CSDK
         public static RECERR kRecDetectPunchHoles(int sid, IntPtr hPage, out RECT[] Holes, uint minDiameter, uint maxDiameter)
         {
             int count = 0;
-            IntPtr hH = IntPtr.Zero;
+            IntPtr hHoles = IntPtr.Zero;
             // Detection over the whole page: no ROIs and a count of 0.
-            RECERR errCode = _kRecRemovePunchHoles(sid, hPage, IntPtr.Zero, 0, ref hH, ref count, PHOLE_FLAGS.PHOLE_DETECT, minDiameter, maxDiameter);
+            RECERR errCode = _kRecRemovePunchHoles(sid, hPage, IntPtr.Zero, 0, ref hHoles, ref count, PHOLE_FLAGS.PHOLE_DETECT, minDiameter, maxDiameter);
             // No holes found gives a null array and leaves nothing to free.
-            if (hH == IntPtr.Zero || count == 0)
+            if (hHoles == IntPtr.Zero || count == 0)
             {
                 Holes = null;
                 return errCode;
@@ -828,12 +827,12 @@ namespace Normenex.JalveRix.CSDK
             {
                 Holes = new RECT[count];
                 // Copies count rectangles from the engine-owned buffer before it is freed.
-                MoveMemory(Holes, hH, count * System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)));
+                MoveMemory(Holes, hHoles, count * System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)));
             }
             finally
             {
                 // Engine memory; released with _kRecFree.
-                _kRecFree(hH);
+                _kRecFree(hHoles);
             }
             return errCode;
         }
@@ -841,12 +840,12 @@ namespace Normenex.JalveRix.CSDK
         public static RECERR kRecDetectAndRemovePunchHoles(int sid, IntPtr hPage, RECT[] ROIs, out RECT[] Holes, uint minDiameter, uint maxDiameter)
         {
             int count = 0;
-            IntPtr hH = IntPtr.Zero;
+            IntPtr hHoles = IntPtr.Zero;
             // Both flags at once: detected holes are also removed, and their rectangles are still
             // returned.
-            RECERR errCode = _kRecRemovePunchHoles(sid, hPage, ROIs, ROIs.Length, ref hH, ref count, PHOLE_FLAGS.PHOLE_DETECT | PHOLE_FLAGS.PHOLE_REMOVE, minDiameter, maxDiameter);
+            RECERR errCode = _kRecRemovePunchHoles(sid, hPage, ROIs, ROIs.Length, ref hHoles, ref count, PHOLE_FLAGS.PHOLE_DETECT | PHOLE_FLAGS.PHOLE_REMOVE, minDiameter, maxDiameter);
             // An empty result leaves Holes null, the same as the detect-only overloads.
-            if (hH == IntPtr.Zero || count == 0)
+            if (hHoles == IntPtr.Zero || count == 0)
             {
                 Holes = null;
                 return errCode;
@@ -855,12 +854,12 @@ namespace Normenex.JalveRix.CSDK
             {
                 Holes = new RECT[count];
                 // Copies the holes that were found and removed.
-                MoveMemory(Holes, hH, count * System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)));
+                MoveMemory(Holes, hHoles, count * System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)));
             }
             finally
             {
                 // Hole list allocated by the engine, freed here.
-                _kRecFree(hH);
+                _kRecFree(hHoles);
             }
             return errCode;
         }
@@ -868,11 +867,11 @@ namespace Normenex.JalveRix.CSDK
         public static RECERR kRecDetectAndRemovePunchHoles(int sid, IntPtr hPage, out RECT[] Holes, uint minDiameter, uint maxDiameter)
         {
             int count = 0;
-            IntPtr hH = IntPtr.Zero;
+            IntPtr hHoles = IntPtr.Zero;
             // Detects and removes over the whole page.
-            RECERR errCode = _kRecRemovePunchHoles(sid, hPage, IntPtr.Zero, 0, ref hH, ref count, PHOLE_FLAGS.PHOLE_DETECT | PHOLE_FLAGS.PHOLE_REMOVE, minDiameter, maxDiameter);
+            RECERR errCode = _kRecRemovePunchHoles(sid, hPage, IntPtr.Zero, 0, ref hHoles, ref count, PHOLE_FLAGS.PHOLE_DETECT | PHOLE_FLAGS.PHOLE_REMOVE, minDiameter, maxDiameter);
             // Zero holes or a null buffer gives a null array.
-            if (hH == IntPtr.Zero || count == 0)
+            if (hHoles == IntPtr.Zero || count == 0)
             {
                 Holes = null;
                 return errCode;
@@ -881,12 +880,12 @@ namespace Normenex.JalveRix.CSDK
             {
                 Holes = new RECT[count];
                 // Copies count RECT structs out of native memory.
-                MoveMemory(Holes, hH, count * System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)));
+                MoveMemory(Holes, hHoles, count * System.Runtime.InteropServices.Marshal.SizeOf(typeof(RECT)));
             }
             finally
             {
                 // Always frees the native list once a buffer was returned.
-                _kRecFree(hH);
+                _kRecFree(hHoles);
             }
             return errCode;
         }

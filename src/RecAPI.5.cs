@@ -338,20 +338,20 @@ namespace Normenex.JalveRix.CSDK
 
         public static RECERR kRecSettingGetUStringDefault(IntPtr sett, out string the_default)
         {
-            IntPtr tmp;
-            RECERR err = _kRecSettingGetUStringDefault(sett, out tmp);
+            IntPtr pValue;
+            RECERR err = _kRecSettingGetUStringDefault(sett, out pValue);
             // Read as UTF-16 whatever err is; a zero pointer gives null.
-            the_default = Marshal.PtrToStringUni(tmp);
+            the_default = Marshal.PtrToStringUni(pValue);
             return err;
         }
         #endregion
         #region Get: Operations to get array values
         public static RECERR kRecSettingGetIntArrayDefault(IntPtr sett, out int[] the_value)
         {
-            IntPtr tmp;
-            RECERR err = _kRecSettingGetIntArrayDefault(sett, out tmp);
+            IntPtr pValue;
+            RECERR err = _kRecSettingGetIntArrayDefault(sett, out pValue);
 
-            // tmp points at native memory. Its items are copied into a managed array sized by
+            // pValue points at native memory. Its items are copied into a managed array sized by
             // kRecSettingGetSizeOfArray, so the result does not depend on that buffer afterwards.
             // The size call's error replaces err. On failure the_value is null.
             if (err == RECERR.REC_OK)//if failed then set nothing
@@ -359,7 +359,7 @@ namespace Normenex.JalveRix.CSDK
                 int dim = 0;
                 err = kRecSettingGetSizeOfArray(sett, out dim);
                 the_value = new int[dim];
-                Marshal.Copy(tmp, the_value, 0, dim);
+                Marshal.Copy(pValue, the_value, 0, dim);
             }
             else
                 the_value = null;
@@ -369,8 +369,8 @@ namespace Normenex.JalveRix.CSDK
 
         public static RECERR kRecSettingGetDoubleArrayDefault(IntPtr sett, out double[] the_value)
         {
-            IntPtr tmp;
-            RECERR err = _kRecSettingGetDoubleArrayDefault(sett, out tmp);
+            IntPtr pValue;
+            RECERR err = _kRecSettingGetDoubleArrayDefault(sett, out pValue);
             
             // Same as the integer version, with the items copied as doubles.
             if (err == RECERR.REC_OK)//if failed then set nothing
@@ -378,7 +378,7 @@ namespace Normenex.JalveRix.CSDK
                 int dim = 0;
                 err = kRecSettingGetSizeOfArray(sett, out dim);
                 the_value = new Double[dim];
-                Marshal.Copy(tmp, the_value, 0, dim);
+                Marshal.Copy(pValue, the_value, 0, dim);
             }
             else
                 the_value = null;
@@ -416,30 +416,27 @@ namespace Normenex.JalveRix.CSDK
 
         public static RECERR kRecSettingGetEnumElement(IntPtr sett, Int32 index, out string str_value, out Int32 int_value)
         {
-            IntPtr tmp;
-            RECERR err = _kRecSettingGetEnumElement(sett, index, out tmp, out int_value);
+            IntPtr pName;
+            RECERR err = _kRecSettingGetEnumElement(sett, index, out pName, out int_value);
             // The name is read as ANSI regardless of err; a zero pointer gives null.
-            str_value = Marshal.PtrToStringAnsi(tmp);
+            str_value = Marshal.PtrToStringAnsi(pName);
             return err;
         }
 
         public static RECERR kRecSettingGetEnumElement(IntPtr sett, Int32 index, out Int32 int_value)
         {
-        	IntPtr tmp = IntPtr.Zero;
         	// IntPtr.Zero stands in for the name output, so only the integer comes back.
-        	RECERR err = _kRecSettingGetEnumElement_IntValue(sett, index, tmp, out int_value);
-            return err;
+        	return _kRecSettingGetEnumElement_IntValue(sett, index, IntPtr.Zero, out int_value);
         }
 
         public static RECERR kRecSettingGetEnumElement(IntPtr sett, Int32 index, out string str_value)
         {
-            IntPtr tmp;
-            IntPtr tmp2 = IntPtr.Zero;
+            IntPtr pName;
 
             // IntPtr.Zero stands in for the integer output, so only the name comes back.
-            RECERR err = _kRecSettingGetEnumElement_StrValue(sett, index, out tmp, tmp2);
+            RECERR err = _kRecSettingGetEnumElement_StrValue(sett, index, out pName, IntPtr.Zero);
         	
-            str_value = Marshal.PtrToStringAnsi(tmp);
+            str_value = Marshal.PtrToStringAnsi(pName);
             return err;
         }
         #endregion

@@ -77,9 +77,9 @@ namespace Normenex.JalveRix.CSDK
 				// Each entry in the buffer is laid out as a length char, then that many chars,
 				// then one separator char. For example, "ab" at ndx 0 is stored as [2,'a','b',x],
 				// and the next entry starts at 0 + 2 + 2 = 4.
-				StringBuilder test = new StringBuilder(stringstart[ndx] + 1);
-				test.Append(stringstart, (int)ndx + 1, stringstart[ndx]);
-				results[i] = test.ToString();
+				StringBuilder alternative = new StringBuilder(stringstart[ndx] + 1);
+				alternative.Append(stringstart, (int)ndx + 1, stringstart[ndx]);
+				results[i] = alternative.ToString();
 				// The step skips the length char and the separator as well as the text, hence the
 				// +2.
 				ndx += ((uint)stringstart[ndx] + 2);
@@ -749,26 +749,26 @@ namespace Normenex.JalveRix.CSDK
 		public static RECERR kRecGetAllSpellLanguages(out LANGUAGES[] spelllangs)
 		{
 			RECERR ret;
-			List<LANGUAGES> pagenames = new List<LANGUAGES>();
+			List<LANGUAGES> alllangs = new List<LANGUAGES>();
 			spelllangs = null;
 
 			LANGUAGES pLanguage;
 			ret = kRecGetFirstSpellLanguage(out pLanguage);
 			if (ret != RECERR.REC_OK) return ret;
 
-			pagenames.Add(pLanguage);
+			alllangs.Add(pLanguage);
 			do
 			{
 				ret = kRecGetNextSpellLanguage(out pLanguage);
 
-				if (ret == RECERR.REC_OK) pagenames.Add(pLanguage);
+				if (ret == RECERR.REC_OK) alllangs.Add(pLanguage);
 			} while (ret == RECERR.REC_OK);
 
 			// The end of the spell-language list is signalled by SPL_NOMORE_WARN. Any other stop
 			// code is returned as an error, and the output stays null.
 			if (ret != RECERR.SPL_NOMORE_WARN) return ret;
 
-			spelllangs = pagenames.ToArray();
+			spelllangs = alllangs.ToArray();
 
 			return RECERR.REC_OK;
 		}
@@ -949,11 +949,11 @@ namespace Normenex.JalveRix.CSDK
 		public static RECERR kRecGetUserDictionary(int sid, out string pFilename, out string pDefaultSection)
 		{
 			StringBuilder sb = new StringBuilder(MAXSECTNAMELEN);
-			StringBuilder sb1 = new StringBuilder(REC_MAX_PATH);
+			StringBuilder sbFile = new StringBuilder(REC_MAX_PATH);
 			// These sizes are passed in characters, not bytes, unlike the code page and item
 			// calls.
-			RECERR ret = _kRecGetUserDictionary(sid, sb1, sb1.Capacity, sb, sb.Capacity);
-			pFilename = sb1.ToString();
+			RECERR ret = _kRecGetUserDictionary(sid, sbFile, sbFile.Capacity, sb, sb.Capacity);
+			pFilename = sbFile.ToString();
 			pDefaultSection = sb.ToString();
 			return ret;
 		}
@@ -966,10 +966,10 @@ namespace Normenex.JalveRix.CSDK
 		/// an error code otherwise.</returns>
 		public static RECERR kRecGetUserDictionary(int sid, out string pFilename)
 		{
-			StringBuilder sb1 = new StringBuilder(REC_MAX_PATH);
+			StringBuilder sbFile = new StringBuilder(REC_MAX_PATH);
 			// A null section buffer is passed with length 0, so only the file list is requested.
-			RECERR ret = _kRecGetUserDictionary(sid, sb1, sb1.Capacity, IntPtr.Zero, 0);
-			pFilename = sb1.ToString();
+			RECERR ret = _kRecGetUserDictionary(sid, sbFile, sbFile.Capacity, IntPtr.Zero, 0);
+			pFilename = sbFile.ToString();
 			return ret;
 		}
 
@@ -1547,8 +1547,8 @@ namespace Normenex.JalveRix.CSDK
 					// An 8bpp image counts as plain grayscale, with no palette, only when each
 					// entry i of its palette equals (i, i, i). Any entry that differs marks it as
 					// paletted.
-					System.Drawing.Imaging.ColorPalette destinationPalette = pBitmap.Palette;
-					if ((destinationPalette == null) || (destinationPalette.Entries.Length == 0))
+					System.Drawing.Imaging.ColorPalette srcPalette = pBitmap.Palette;
+					if ((srcPalette == null) || (srcPalette.Entries.Length == 0))
 					{
 						// A missing or empty palette is also sent as non-paletted.
 						pImg.IsPalette = false;
@@ -1556,9 +1556,9 @@ namespace Normenex.JalveRix.CSDK
 					else
 					{
 						pImg.IsPalette = false;
-						for (int i = 0; i < destinationPalette.Entries.Length; i++)
+						for (int i = 0; i < srcPalette.Entries.Length; i++)
 						{
-							System.Drawing.Color paletteColor = destinationPalette.Entries[i];
+							System.Drawing.Color paletteColor = srcPalette.Entries[i];
 							if ((paletteColor.R != i) ||
 								(paletteColor.G != i) ||
 								(paletteColor.B != i))
@@ -1582,17 +1582,17 @@ namespace Normenex.JalveRix.CSDK
 				// padding and BGR byte order, so the caller's own image format settings are never
 				// changed. It is deleted after the put. If the put call throws, the finally block
 				// only unlocks the bits and does not delete this collection.
-				int sid2 = kRecCreateSettingsCollection(sid);
+				int tempSid = kRecCreateSettingsCollection(sid);
 
 				// GDI+ stores lines top-down and pixels in BGR order, so these values describe the
 				// locked buffer.
-				RecAPI.kRecSetImgFormat(sid2, IMG_LINEORDER.TOP_DOWN, IMG_PADDING.PAD_DWORDBOUNDARY, IMG_RGBORDER.COLOR_BGR);
+				RecAPI.kRecSetImgFormat(tempSid, IMG_LINEORDER.TOP_DOWN, IMG_PADDING.PAD_DWORDBOUNDARY, IMG_RGBORDER.COLOR_BGR);
 
 				// When hasSize is false, a null size pointer is passed so the engine keeps the
 				// original size. In that case the pDstSize argument is ignored.
-				RECERR err = hasSize ? _kRecPutImgArea(sid2, pImg, src, hPage, xDst, yDst, ref pDstSize) : _kRecPutImgArea(sid2, pImg, src, hPage, xDst, yDst, IntPtr.Zero);
+				RECERR err = hasSize ? _kRecPutImgArea(tempSid, pImg, src, hPage, xDst, yDst, ref pDstSize) : _kRecPutImgArea(tempSid, pImg, src, hPage, xDst, yDst, IntPtr.Zero);
 
-				kRecDeleteSettingsCollection(sid2);
+				kRecDeleteSettingsCollection(tempSid);
 
 				return err;
 			}
@@ -1648,9 +1648,9 @@ namespace Normenex.JalveRix.CSDK
 		public static RECERR kRecGetImgArea(int sid, IntPtr hPageIn, IMAGEINDEX iiImg, RECT pSrcRect, SIZE pDstSize, out IMG_INFO pImg, out byte[] pBitmap)
 		{
 			pImg = new IMG_INFO();
-			IntPtr temp;
+			IntPtr byteArray;
 
-			RECERR ret = _kRecGetImgArea(sid, hPageIn, iiImg, ref pSrcRect, ref pDstSize, pImg, out temp);
+			RECERR ret = _kRecGetImgArea(sid, hPageIn, iiImg, ref pSrcRect, ref pDstSize, pImg, out byteArray);
 			// On failure pBitmap is set to null and no native buffer is read or freed.
 			if (ret != RECERR.REC_OK)
 			{
@@ -1663,11 +1663,11 @@ namespace Normenex.JalveRix.CSDK
 			int size = (int)((long)pImg.BytesPerLine * pImg.Size.cy);
 			pBitmap = new byte[size];
 
-			System.Runtime.InteropServices.Marshal.Copy(temp, pBitmap, 0, size);
+			System.Runtime.InteropServices.Marshal.Copy(byteArray, pBitmap, 0, size);
 
 			// The pixel block the engine allocated is returned through _kRecFree once it has been
 			// copied into the managed array.
-			_kRecFree(temp);
+			_kRecFree(byteArray);
 
 			return ret;
 		}

@@ -29,7 +29,7 @@ namespace Normenex.JalveRix.CSDK
         /// Dispose skips SID 0, so this collection is never deleted by the wrapper.
         /// </summary>
         private static Settings baseSID = new Settings();
-        private static DefaultValues valueArray = new DefaultValues();
+        private static DefaultValues defaultValues = new DefaultValues();
 
         /// <summary>
         /// Stays null until InitHandles runs. Every typed property indexes this array directly, so
@@ -246,7 +246,7 @@ namespace Normenex.JalveRix.CSDK
         /// This is the shared SID 0 collection. UILanguage always reads and writes through it.
         /// </summary>
         public static Settings Base { [SecuritySafeCritical] get { return baseSID; } }
-        public static DefaultValues Default { [SecuritySafeCritical] get { return valueArray; } }
+        public static DefaultValues Default { [SecuritySafeCritical] get { return defaultValues; } }
 
 
         /// <summary>
