@@ -905,7 +905,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                // This option is looked up in handlesPlus with a SubmodulePlus index, not in
+                // This option is looked up in handlesPlus with a HandlesPlus index, not in
                 // handles. Mixing the two index enums would read an unrelated setting.
                 return (DocFormatter_Mode)Settings.GetIntegerDefault(Settings.handlesPlus[(int)Settings.HandlesPlus.DocFormatterMode]);
             }
@@ -951,7 +951,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                // handlesPlus table again, indexed by SubmodulePlus.
+                // handlesPlus table again, indexed by HandlesPlus.
                 return (OUTPUTLEVEL)Settings.GetIntegerDefault(Settings.handlesPlus[(int)Settings.HandlesPlus.OutputLevel]);
             }
         }
@@ -962,7 +962,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                // handlesPlus table again, indexed by SubmodulePlus.
+                // handlesPlus table again, indexed by HandlesPlus.
                 return (HPAGESaveFlags)Settings.GetIntegerDefault(Settings.handlesPlus[(int)Settings.HandlesPlus.HPAGESaveFlags]);
             }
         }
@@ -1062,7 +1062,7 @@ namespace Normenex.JalveRix.CSDK
         {
             get
             {
-                // handlesPlus table again, indexed by SubmodulePlus.
+                // handlesPlus table again, indexed by HandlesPlus.
                 return Settings.GetStringDefault(Settings.handlesPlus[(int)Settings.HandlesPlus.TextFormat]);
             }
         }

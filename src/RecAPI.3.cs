@@ -679,16 +679,16 @@ namespace Normenex.JalveRix.CSDK
                 // g_StreamAPI holds the callback structure in a static field, which keeps every
                 // delegate in it reachable for as long as the native side may call them.
                 g_StreamAPI = new _IOSTREAM_CB();
-                g_StreamAPI.o = api.ROpenStreamCallBack;
+                g_StreamAPI.ropen_stream = api.ROpenStreamCallBack;
                 g_StreamAPI.rread_stream = api.Rread_stream_fCallBack;
                 g_StreamAPI.rwrite_stream = api.Rwrite_stream_fCallBack;
                 g_StreamAPI.rtell_stream = api.Rtell_stream_fCallBack;
                 g_StreamAPI.rseek_stream = api.Rseek_stream_fCallBack;
-                g_StreamAPI.c = api.RCloseStreamCallBack;
+                g_StreamAPI.rclose_stream = api.RCloseStreamCallBack;
                 g_StreamAPI.raccess_stream = api.Raccess_stream_fCallBack;
                 g_StreamAPI.rcommit_stream = api.Rcommit_stream_fCallBack;
                 g_StreamAPI.rtrim_stream = api.Rtrim_stream_fCallBack;
-                g_StreamAPI.i = api.Ris_stream_fCallBack;
+                g_StreamAPI.ris_stream = api.Ris_stream_fCallBack;
                 _kRecSetIOStreamCB(g_StreamAPI);
             }
             else

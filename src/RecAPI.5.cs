@@ -789,16 +789,16 @@ namespace Normenex.JalveRix.CSDK
         [SecuritySafeCritical]
         internal sealed class _IOSTREAM_CB
         {
-            [MarshalAs(UnmanagedType.FunctionPtr)] public IOStreamCB.ROpenStreamDelegate o;
+            [MarshalAs(UnmanagedType.FunctionPtr)] public IOStreamCB.ROpenStreamDelegate ropen_stream;
             [MarshalAs(UnmanagedType.FunctionPtr)] public IOStreamCB.read_stream_fDelegate rread_stream;
             [MarshalAs(UnmanagedType.FunctionPtr)] public IOStreamCB.write_stream_fDelegate rwrite_stream;
             [MarshalAs(UnmanagedType.FunctionPtr)] public IOStreamCB.tell_stream_fDelegate rtell_stream;
             [MarshalAs(UnmanagedType.FunctionPtr)] public IOStreamCB.seek_stream_fDelegate rseek_stream;
-            [MarshalAs(UnmanagedType.FunctionPtr)] public IOStreamCB.RCloseStreamDelegate c;
+            [MarshalAs(UnmanagedType.FunctionPtr)] public IOStreamCB.RCloseStreamDelegate rclose_stream;
             [MarshalAs(UnmanagedType.FunctionPtr)] public IOStreamCB.access_stream_fDelegate raccess_stream;
             [MarshalAs(UnmanagedType.FunctionPtr)] public IOStreamCB.commit_stream_fDelegate rcommit_stream;
             [MarshalAs(UnmanagedType.FunctionPtr)] public IOStreamCB.trim_stream_fDelegate rtrim_stream;
-            [MarshalAs(UnmanagedType.FunctionPtr)] public IOStreamCB.is_stream_fDelegate i;
+            [MarshalAs(UnmanagedType.FunctionPtr)] public IOStreamCB.is_stream_fDelegate ris_stream;
         }
 
         private static _IOSTREAM_CB g_StreamAPI = null;
