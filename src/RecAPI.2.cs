@@ -637,8 +637,6 @@ namespace Normenex.JalveRix.CSDK
             IntPtr byteArray;
             RECERR ret = _kRecRotateImgArea(pSid, hPage, iiImg, ref pSrcRect, Rotation, pImg, out byteArray);
 
-            int dataSize = (int)pImg.BytesPerLine * pImg.Size.cy;
-
             // Converts with pSid so palette lookups use the same settings as the fetch.
             RECERR cRet = ConvertImg2Bitmap(pSid, hPage, iiImg, pImg, byteArray, out bmp);
 
@@ -702,8 +700,6 @@ namespace Normenex.JalveRix.CSDK
             IntPtr byteArray;
             // The zero pointer makes the engine rotate the whole image.
             RECERR ret = _kRecRotateImgArea(pSid, hPage, iiImg, System.IntPtr.Zero, Rotation, pImg, out byteArray);
-
-            int dataSize = (int)pImg.BytesPerLine * pImg.Size.cy;
 
             RECERR cRet =  ConvertImg2Bitmap(pSid, hPage, iiImg, pImg, byteArray, out bmp);
 

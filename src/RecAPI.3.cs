@@ -355,15 +355,13 @@ namespace Normenex.JalveRix.CSDK
 
         public static RECERR kRecGetLastError(out int ErrExt)
         {
-            RECERR re = _kRecGetLastErrorExW(out ErrExt, IntPtr.Zero, IntPtr.Zero);
-            return re;
+            return _kRecGetLastErrorExW(out ErrExt, IntPtr.Zero, IntPtr.Zero);
         }
 
         public static RECERR kRecGetLastError()
         {
             // All outputs are suppressed, and only the returned code is of interest.
-            RECERR re = _kRecGetLastErrorExW(IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
-            return re;
+            return _kRecGetLastErrorExW(IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
         }
 
         public static RECERR kRecGetLastErrorEx(out string ErrXml)
@@ -993,7 +991,7 @@ namespace Normenex.JalveRix.CSDK
 
             // The buffer size is bytes per line times the number of rows. For BytesPerLine 1000
             // and Size.cy 200 it is 200000 bytes, so row padding is part of the count.
-            int size = (int) (UInt32) Img.BytesPerLine*(int) Img.Size.cy;
+            int size = (int) Img.BytesPerLine*Img.Size.cy;
             pBitmap = new byte[size];
 
             // The native bitmap is copied into the managed array and then released with _kRecFree,
@@ -1039,7 +1037,7 @@ namespace Normenex.JalveRix.CSDK
                 return ev;
             }
 
-            int size = (int)(UInt32)Img.BytesPerLine * (int)Img.Size.cy;
+            int size = (int)Img.BytesPerLine * Img.Size.cy;
             pBitmap = new byte[size];
 
             Marshal.Copy(ppBitmap, pBitmap, 0, size);
@@ -1083,7 +1081,7 @@ namespace Normenex.JalveRix.CSDK
                 return ev;
             }
 
-            int size = (int)(UInt32)Img.BytesPerLine * (int)Img.Size.cy;
+            int size = (int)Img.BytesPerLine * Img.Size.cy;
             pBitmap = new byte[size];
 
             Marshal.Copy(ppBitmap, pBitmap, 0, size);
@@ -1126,7 +1124,7 @@ namespace Normenex.JalveRix.CSDK
                 return ev;
             }
 
-            int size = (int)(UInt32)Img.BytesPerLine * (int)Img.Size.cy;
+            int size = (int)Img.BytesPerLine * Img.Size.cy;
             pBitmap = new byte[size];
 
             Marshal.Copy(ppBitmap, pBitmap, 0, size);

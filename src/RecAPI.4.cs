@@ -453,35 +453,35 @@ namespace Normenex.JalveRix.CSDK
         /// </summary>
         /// <param name="argb">Color value to retrieve alpha component from</param>
         /// <returns></returns>
-        public static byte REC_GetAValue(uint argb) { return ((byte)((uint)argb >> 24)); }
+        public static byte REC_GetAValue(uint argb) { return ((byte)(argb >> 24)); }
 
         /// <summary>
         /// Macro for retrieving color flags.
         /// </summary>
         /// <param name="argb">Color value to retrieve alpha component from</param>
         /// <returns></returns>
-        public static byte REC_GetColorFlags(uint argb) { return ((byte)((uint)argb >> 24)); }
+        public static byte REC_GetColorFlags(uint argb) { return ((byte)(argb >> 24)); }
 
         /// <summary>
         /// Macro for retrieving red component.
         /// </summary>
         /// <param name="argb">Color value to retrieve red component from</param>
         /// <returns></returns>
-        public static byte REC_GetRValue(uint argb) { return ((byte)((uint)argb & 255)); }
+        public static byte REC_GetRValue(uint argb) { return ((byte)(argb & 255)); }
 
         /// <summary>
         /// Macro for retrieving green component.
         /// </summary>
         /// <param name="argb">Color value to retrieve green component from</param>
         /// <returns></returns>
-        public static byte REC_GetGValue(uint argb) { return ((byte)(((uint)argb >> 8) & 255)); }
+        public static byte REC_GetGValue(uint argb) { return ((byte)((argb >> 8) & 255)); }
 
         /// <summary>
         /// Macro for retrieving blue component.
         /// </summary>
         /// <param name="argb">Color value to retrieve blue component from</param>
         /// <returns></returns>
-        public static byte REC_GetBValue(uint argb) { return ((byte)(((uint)argb >> 16) & 255)); }
+        public static byte REC_GetBValue(uint argb) { return ((byte)((argb >> 16) & 255)); }
 
         #region Image Processing functions
 
@@ -1465,7 +1465,7 @@ namespace Normenex.JalveRix.CSDK
             try
             {
                 pScanners = new string[count];
-                IntPtr pScanner = (IntPtr)pScannerNames;
+                IntPtr pScanner = pScannerNames;
                 for (int i = 0; i < count; i++)
                 {
                     pScanners[i] = Marshal.PtrToStringUni(pScanner);
@@ -1508,7 +1508,7 @@ namespace Normenex.JalveRix.CSDK
             try
             {
                 pScanners = new string[count];
-                IntPtr pScanner = (IntPtr)pScannerNames;
+                IntPtr pScanner = pScannerNames;
                 for (int i = 0; i < count; i++)
                 {
                     pScanners[i] = Marshal.PtrToStringUni(pScanner);
@@ -1823,7 +1823,7 @@ namespace Normenex.JalveRix.CSDK
         public static RECERR kRecSettingGetHandle(IntPtr root_of_query, string symb_name, out IntPtr ret_handle)
         {
             // A null last argument tells the native call that has_setting is not wanted.
-            return _kRecSettingGetHandle(root_of_query, symb_name, out ret_handle, (IntPtr)0);
+            return _kRecSettingGetHandle(root_of_query, symb_name, out ret_handle, IntPtr.Zero);
         }
 
         public static RECERR kRecSettingGetHandle(string symb_name, out IntPtr ret_handle, [MarshalAs(UnmanagedType.Bool)] out bool has_setting)
@@ -1907,7 +1907,7 @@ namespace Normenex.JalveRix.CSDK
                 errorcode = kRecSettingGetSizeOfArray(sett, out length);
                 the_value = new int[length];
                 // Copies length ints from the engine buffer. A length of 3 reads 12 bytes.
-                Marshal.Copy((IntPtr)pValue, the_value, 0, length);
+                Marshal.Copy(pValue, the_value, 0, length);
             }
             else
             {

@@ -98,12 +98,12 @@ namespace Normenex.JalveRix.CSDK
         /// <summary>
         /// default color constant
         /// </summary>
-        public static readonly UInt32 REC_DEFAULT_COLOR = (UInt32)2147483648;
+        public static readonly UInt32 REC_DEFAULT_COLOR = 2147483648;
 
         /// <summary>
         /// default backgorund color constant
         /// </summary>
-        public static readonly UInt32 REC_DEFAULT_BGCOLOR = (UInt32)2164260864;
+        public static readonly UInt32 REC_DEFAULT_BGCOLOR = 2164260864;
 
         /// <summary>
         /// black color constant

@@ -692,9 +692,7 @@ namespace Normenex.JalveRix.CSDK
         {
             // Equal wrappers always share a SID, so this hash agrees with ==. It ignores valid and
             // still works after Dispose.
-            int result = this.sessionID;
-
-            return result;
+            return this.sessionID;
         }
 
         public override string ToString()
@@ -4211,8 +4209,7 @@ namespace Normenex.JalveRix.CSDK
             get
             {
                // Returns only the code, from the overload that takes no out arguments.
-               RECERR code = RecAPI.kRecGetLastError();
-               return code;
+               return RecAPI.kRecGetLastError();
             }
         }
 
